@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+namespace Prime31
+{
+	public enum FlurryGender
+	{
+		Male,
+		Female,
+		Unknown
+	}
+}

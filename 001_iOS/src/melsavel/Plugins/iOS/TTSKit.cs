@@ -1,0 +1,8 @@
+namespace Prime31
+{
+	public enum TTSQueueMode
+	{
+		Flush,
+		Add
+	}
+}

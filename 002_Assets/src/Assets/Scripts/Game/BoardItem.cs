@@ -1,0 +1,64 @@
+using UnityEngine;
+
+public class BoardItem : NorvitiaMonoBehaviour
+{
+    public const float MOVE_LENGTH = 10.0f;
+
+    public tk2dSlicedSprite SpriteBackground;
+	public tk2dTextMesh TextBoardNumber;
+    public tk2dBaseSprite SpriteBoard;
+
+    public tk2dTextMesh TextBestTime;
+
+    public tk2dBaseSprite SpriteStar;
+    public tk2dBaseSprite SpriteClock;
+    public tk2dUIItem uiItem;
+
+	[HideInInspector]
+	public BoardData BoardData;
+
+	private Vector3 downPosition = Vector3.zero;
+	private float downTime;
+	bool didClickThisFrame;
+
+	private void OnEnable()
+	{
+		uiItem.OnDownUIItem += OnDown;
+		uiItem.OnReleaseUIItem += OnRelease;
+		uiItem.OnClickUIItem += OnClick;
+	}
+
+	private void OnDisable()
+	{
+		uiItem.OnDownUIItem -= OnDown;
+		uiItem.OnReleaseUIItem -= OnRelease;
+		uiItem.OnClickUIItem -= OnClick;
+	}
+
+	private void OnDown(tk2dUIItem theUIItem)
+	{
+		didClickThisFrame = false;
+		downPosition = Globals.GetMousePosition();
+		downTime = Time.time;
+	}
+	
+	private void OnRelease(tk2dUIItem theUIItem)
+	{
+		if (didClickThisFrame == false && Time.time - downTime < 0.5f)
+		{
+			OnClick(theUIItem);
+		}
+	}
+	
+	private void OnClick(tk2dUIItem theUIItem)
+	{
+		Vector3 amount = Globals.GetMousePosition() - downPosition;
+		float amountMultiplier = (float)SceneMain.Instance.CameraGame.pixelHeight / (float)SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
+		if (Mathf.Abs(amount.x) < MOVE_LENGTH * amountMultiplier && Mathf.Abs(amount.y) < MOVE_LENGTH * amountMultiplier)
+		{
+            SceneMain.Instance.TheBoardList.SelectedBoard(BoardData);
+		}
+		didClickThisFrame = true;
+	}
+
+}
