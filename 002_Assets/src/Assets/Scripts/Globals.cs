@@ -451,7 +451,7 @@ public static class Globals
 	}
 
 	//Returns the position of the mouse, just provde it the z depth your wish to know about
-	public static Vector3 GetMousePosition(float customZ)
+	public static Vector3 GetMousePosition(float customZ = 0f)
 	{
 		//create vector 3 // use the camera
 		//feed it where your mouse currently is

@@ -447,7 +447,7 @@ public class OptionsBehaviour : NorvitiaPanel
 			if (SceneMain.Instance.TheTutorial.TutorialTouchMessage==false)
 			{
 				SceneMain.Instance.TheBoard.Load(false);
-				if (SceneMain.Instance.TheBoard.BoardState == Board.BOARD_STATE.NOT_PLAYING)
+				if (SceneMain.Instance.TheBoard.BoardState == Board.BOARD_STATE.NONE)
 				{	
 					SceneMain.Instance.TheStartupBehaviour.Setup();
 					SceneMain.Instance.TransformPanelRightStartup.gameObject.SetActive(true);

@@ -7,6 +7,7 @@ using Prime31;
 public class SceneMain : MonoBehaviour
 {
 	public const float LEFT_MENU_WIDTH = 100;
+	public float BOARD_OFFSET_OPEN = 400f;
 	public GameObject	PrefabSceneLoad;
 	public Camera		CameraGame;
 	public tk2dCamera	tk2dCameraGame;
@@ -742,7 +743,7 @@ public class SceneMain : MonoBehaviour
 		TransformPanelUpsell.SetWithCurrentZ(POSITION_COMPLETELY_HIDDEN);
 	}
 
-	public void HidePanelNoMoreMatches(bool hideUndoList) {
+	public void HidePanelNoMoreMatches(bool hideUndoList = true) {
 		if(TransformPanelNoMoreMatches.gameObject.activeSelf) {
 			TransformPanelNoMoreMatches.gameObject.SetActive(true);
 			Go.to(TransformPanelNoMoreMatches, 0.5f, new GoTweenConfig().localPosition(new Vector3(POSITION_BOTTOM_SMALL_PANEL_HIDE.x, POSITION_BOTTOM_SMALL_PANEL_HIDE.y, TransformPanelNoMoreMatches.localPosition.z)).setEaseType(GoEaseType.SineOut).onComplete(TweenCompletedHidePanelNoMoreMatches));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Prime31;
+using Norvitia;
 
 public class Savegame
 {

@@ -32,7 +32,7 @@ public class PopupMessageBehaviour : NorvitiaMonoBehaviour
 
     #region PUBLIC
 
-    public void Show(string message, string spriteIcon, bool rotateIcon, bool waitUntilNextMessage, Goal goal)
+    public void Show(string message, string spriteIcon, bool rotateIcon = false, bool waitUntilNextMessage = false, Goal goal = null)
     {
         SceneMain.Instance.TransformPanelPopupMessage.gameObject.SetActive(true);
 

@@ -6,6 +6,7 @@ public class BoardList : NorvitiaPanel
 {
 	public const float ITEM_HEIGHT = 50;
 	public const float LIST_OFFSET = 40;
+	public float BoardScale = 2f;
 	
 	public tk2dSlicedSprite SpriteBackground;
 	public tk2dBaseSprite SpriteButtonListAll;
@@ -363,7 +364,7 @@ public class BoardList : NorvitiaPanel
 		Activate (0.01f);
 	}
 
-	public void SelectedBoard(BoardData boardData, bool forceOpen)
+	public void SelectedBoard(BoardData boardData, bool forceOpen = false)
 	{
 		if (SceneMain.Instance.TheTileset == null)
 		{

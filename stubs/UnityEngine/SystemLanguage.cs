@@ -1,0 +1,40 @@
+// Stand-in for UnityEngine.SystemLanguage (the languages the game switches on, plus English, the stand-in's language).
+namespace UnityEngine
+{
+    public enum SystemLanguage
+    {
+        Afrikaans,
+        Basque,
+        Belarusian,
+        Catalan,
+        Chinese,
+        Czech,
+        Danish,
+        Dutch,
+        English,
+        Estonian,
+        Finnish,
+        French,
+        German,
+        Hebrew,
+        Icelandic,
+        Indonesian,
+        Italian,
+        Japanese,
+        Korean,
+        Norwegian,
+        Polish,
+        Portuguese,
+        Romanian,
+        Russian,
+        SerboCroatian,
+        Slovak,
+        Spanish,
+        Swedish,
+        Thai,
+        Turkish,
+        Ukrainian,
+        Vietnamese,
+        Unknown
+    }
+}
