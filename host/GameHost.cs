@@ -16,7 +16,7 @@ public static class GameHost
     static List<KeyValuePair<FieldInfo, object>> snapshot;
     static bool quitSent;
 
-    public static void Start(bool offline = false)
+    public static void Start(bool offline = false, NorvitiaPlatform.PlatformType platform = NorvitiaPlatform.PlatformType.GooglePlay)
     {
         if (snapshot == null)
         {
@@ -24,6 +24,7 @@ public static class GameHost
         }
         Engine.Reset();
         RestoreSnapshot();
+        NorvitiaPlatform.platformType = platform;
         quitSent = false;
         Application.internetReachability = offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         Scenes.Register();
@@ -84,6 +85,12 @@ public static class GameHost
                 case "resume":
                     Engine.SendApplicationPause(false);
                     result = string.Empty;
+                    break;
+                case "slide":
+                    result = Slide(arg);
+                    break;
+                case "resize":
+                    result = Resize(arg);
                     break;
                 case "wait":
                     Engine.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture));
@@ -232,6 +239,28 @@ public static class GameHost
         return "pressed " + typeName + "." + methodName;
     }
 
+    // slide <object> <value>: the player drags that tk2d scrollbar to value (0 to 1); the scrollbar raises OnScroll.
+    static string Slide(string arg)
+    {
+        int space = arg.LastIndexOf(' ');
+        GameObject go = Find(arg.Substring(0, Math.Max(space, 0)));
+        tk2dUIScrollbar bar = go.GetComponent<tk2dUIScrollbar>() ?? throw new InvalidOperationException(go.name + " has no tk2dUIScrollbar");
+        float value = float.Parse(arg.Substring(space + 1), CultureInfo.InvariantCulture);
+        Guard(() => bar.Value = value);
+        return "slid " + go.name + " to " + bar.Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    // resize <width> <height>: the window takes that size; the game's own UpdateResize is empty, so the host calls its
+    // window hook SceneMain.ResizedWindow(false) as the player's platform would.
+    static string Resize(string arg)
+    {
+        string[] parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        Screen.SetResolution(int.Parse(parts[0], CultureInfo.InvariantCulture), int.Parse(parts[1], CultureInfo.InvariantCulture), Screen.fullScreen);
+        SceneMain main = (SceneMain)UnityEngine.Object.FindObjectOfType(typeof(SceneMain)) ?? throw new InvalidOperationException("no SceneMain");
+        Guard(() => main.ResizedWindow(false));
+        return "resized to " + Screen.width + "x" + Screen.height;
+    }
+
     // Types into the open keyboard, then closes it (done) a frame later.
     static string TypeText(string text)
     {
@@ -247,14 +276,19 @@ public static class GameHost
     }
 
     // drag <dx> <dy> [<object>]: a touch that moves from the screen centre (or the object) by dx, dy: FingerGestures'
-    // OnDrag started, moved and ended, one a frame, with the touch held down until the last.
+    // OnDrag started, moved (at most 10 pixels a frame, as a finger moves) and ended, one a frame, with the touch held
+    // down until the last.
     static string Drag(string arg)
     {
         string[] parts = arg.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
         Vector2 delta = new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
         Vector2 start = parts.Length > 2 ? (Vector2)ScreenPoint(Find(parts[2])) : new Vector2(Screen.width / 2f, Screen.height / 2f);
         SendGesture("OnDrag", new DragGesture { Position = start, DeltaMove = Vector2.zero, State = GestureRecognitionState.Started }, true);
-        SendGesture("OnDrag", new DragGesture { Position = start + delta, DeltaMove = delta, State = GestureRecognitionState.InProgress }, true);
+        int steps = Math.Max(1, (int)Math.Ceiling(delta.magnitude / 10f));
+        for (int i = 1; i <= steps; i++)
+        {
+            SendGesture("OnDrag", new DragGesture { Position = start + delta * i / steps, DeltaMove = delta / steps, State = GestureRecognitionState.InProgress }, true);
+        }
         SendGesture("OnDrag", new DragGesture { Position = start + delta, DeltaMove = Vector2.zero, State = GestureRecognitionState.Ended }, false);
         return "dragged " + arg;
     }

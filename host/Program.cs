@@ -7,7 +7,12 @@ public static class Program
     public static int Main(string[] args)
     {
         bool offline = Array.IndexOf(args, "--offline") >= 0;
-        GameHost.Start(offline);
+        int platform = Array.IndexOf(args, "--platform");
+        GameHost.Start(offline, platform >= 0 ? Enum.Parse<NorvitiaPlatform.PlatformType>(args[platform + 1], true) : NorvitiaPlatform.PlatformType.GooglePlay);
+        if (Array.IndexOf(args, "--mobile-data") >= 0)
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+        }
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {

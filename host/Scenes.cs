@@ -156,6 +156,7 @@ public static class Scenes
         SceneLoad sceneLoad = Root("SceneLoad").AddComponent<SceneLoad>();
         Prefab("SpriteLoad", typeof(tk2dSprite));
         Prefab("PlatformGooglePlay", typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
+        Prefab("PlatformPc", typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
         Fill(sceneLoad, 0);
         End();
     }

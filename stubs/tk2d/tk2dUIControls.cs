@@ -4,6 +4,30 @@ using UnityEngine;
 public class tk2dUIToggleControl : MonoBehaviour
 {
     public bool IsOn { get; set; }
+
+    // A click on the checkbox's tk2dUIItem (on the same object) turns it over.
+    void OnEnable()
+    {
+        tk2dUIItem item = GetComponent<tk2dUIItem>();
+        if (item != null)
+        {
+            item.OnClickUIItem += Toggle;
+        }
+    }
+
+    void OnDisable()
+    {
+        tk2dUIItem item = GetComponent<tk2dUIItem>();
+        if (item != null)
+        {
+            item.OnClickUIItem -= Toggle;
+        }
+    }
+
+    void Toggle(tk2dUIItem item)
+    {
+        IsOn = !IsOn;
+    }
 }
 
 public class tk2dUIMask : MonoBehaviour

@@ -24,6 +24,49 @@ public class tk2dUITextInput : MonoBehaviour
     {
     }
 
+    private TouchScreenKeyboard keyboard;
+
+    // A click on the input's tk2dUIItem (same object) selects it and opens the on-screen keyboard; what is typed
+    // there becomes the input's text until the keyboard is done.
+    void OnEnable()
+    {
+        tk2dUIItem item = GetComponent<tk2dUIItem>();
+        if (item != null)
+        {
+            item.OnClickUIItem += Select;
+        }
+    }
+
+    void OnDisable()
+    {
+        tk2dUIItem item = GetComponent<tk2dUIItem>();
+        if (item != null)
+        {
+            item.OnClickUIItem -= Select;
+        }
+        isSelected = false;
+        keyboard = null;
+    }
+
+    void Select(tk2dUIItem item)
+    {
+        isSelected = true;
+        keyboard = TouchScreenKeyboard.Open(Text, TouchScreenKeyboardType.Default, false, false, false, false, string.Empty);
+    }
+
+    void Update()
+    {
+        if (keyboard != null)
+        {
+            Text = keyboard.text;
+            if (keyboard.done)
+            {
+                isSelected = false;
+                keyboard = null;
+            }
+        }
+    }
+
     protected void FormatTextForDisplay(string modifiedText)
     {
         if (inputLabel != null)
