@@ -1,6 +1,5 @@
 // Stand-in for the app stores' billing: it answers unpaid (purchases fail, nothing owned, no prices) unless a test says otherwise.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace Store
@@ -24,11 +23,6 @@ namespace Store
         public static bool IsOwned(string productId)
         {
             return owned.Contains(productId);
-        }
-
-        public static IEnumerable<string> OwnedProducts
-        {
-            get { return owned.OrderBy(p => p, System.StringComparer.Ordinal).ToArray(); }
         }
 
         public static string GetPrice(string productId)

@@ -64,10 +64,5 @@ namespace UnityEngine
         {
             startTime = Engine.Now + delay;
         }
-
-        public void Stop()
-        {
-            startTime = -1;
-        }
     }
 }

@@ -37,7 +37,5 @@ namespace UnityEngine
             Encapsulate(bounds.min);
             Encapsulate(bounds.max);
         }
-
-        public override string ToString() => "Center: " + center + ", Extents: " + extents;
     }
 }

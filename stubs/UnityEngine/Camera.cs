@@ -3,23 +3,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        [SerializeField]
-        private bool m_Orthographic = true;
-        [SerializeField]
-        private float m_OrthographicSize = 384f;
-
-        public bool orthographic
-        {
-            get { return m_Orthographic; }
-            set { m_Orthographic = value; }
-        }
-
-        public float orthographicSize
-        {
-            get { return m_OrthographicSize; }
-            set { m_OrthographicSize = value; }
-        }
-
         public int pixelWidth => Screen.width;
 
         public int pixelHeight => Screen.height;

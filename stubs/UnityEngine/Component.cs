@@ -39,20 +39,5 @@ namespace UnityEngine
         {
             return ownerObject.GetComponent<T>();
         }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return ownerObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return ownerObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            ownerObject.SendMessage(methodName, value);
-        }
     }
 }

@@ -18,10 +18,5 @@ namespace UnityEngine
             }
             return rng.Next(min, max);
         }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)rng.NextDouble() * (max - min);
-        }
     }
 }

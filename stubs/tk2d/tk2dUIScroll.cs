@@ -79,7 +79,6 @@ public class tk2dUIScrollbar : MonoBehaviour
 {
     public enum Axes
     {
-        XAxis,
         YAxis
     }
 

@@ -314,10 +314,9 @@ public class CreditsKeysTests : IDisposable
         Start();
         Run("press OptionsBehaviour.ButtonCredits");
         int stars = Globals.options.StarsCount;
-        // Every week would pass for a first letter z; the check letter is wrong, so nothing is granted.
+        // A wrong check letter is refused.
         Assert.Equal("Invalid code.", Code("zzzzzzza"));
-        // First letter a holds until week 2 only: a stale code (check letter right) is refused from week 3 on.
-        // In weeks 1 and 2 such a code would pass, so it is not tried then.
+        // A code whose week has passed is refused (its week has not passed in the first two weeks of a year).
         if (Main.TheCreditsBehaviour.GetIso8601WeekOfYear(DateTime.Now) % 52 > 2)
         {
             Assert.Equal("Invalid code.", Code("aaaaaaaa"));
