@@ -13,15 +13,12 @@ public static class GameHost
 {
     public const int FramesPerCommand = 30;
 
-    static List<KeyValuePair<FieldInfo, object>> snapshot;
+    // The game's static values as a fresh process has them, taken before anything runs.
+    static readonly List<KeyValuePair<FieldInfo, object>> snapshot = TakeSnapshot();
     static bool quitSent;
 
     public static void Start(bool offline = false, NorvitiaPlatform.PlatformType platform = NorvitiaPlatform.PlatformType.GooglePlay)
     {
-        if (snapshot == null)
-        {
-            snapshot = TakeSnapshot();
-        }
         Engine.Reset();
         RestoreSnapshot();
         NorvitiaPlatform.platformType = platform;
