@@ -385,22 +385,23 @@ public static class GameHost
 
     // ---- a fresh process: every static field of the game and the stand-ins back to its first value ----
 
+    // The types of the game and the stand-ins that can hold static values.
+    static IEnumerable<System.Type> GameTypes()
+    {
+        return new[] { typeof(SceneMain).Assembly, typeof(GameObject).Assembly }
+            .SelectMany(assembly => assembly.GetTypes())
+            .Where(t => !t.ContainsGenericParameters);
+    }
+
     static IEnumerable<FieldInfo> StaticFields()
     {
-        foreach (Assembly assembly in new[] { typeof(SceneMain).Assembly, typeof(GameObject).Assembly })
+        foreach (System.Type t in GameTypes())
         {
-            foreach (System.Type t in assembly.GetTypes())
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (t.ContainsGenericParameters)
+                if (!f.IsLiteral && !f.IsInitOnly)
                 {
-                    continue;
-                }
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!f.IsLiteral && !f.IsInitOnly)
-                    {
-                        yield return f;
-                    }
+                    yield return f;
                 }
             }
         }
@@ -408,15 +409,9 @@ public static class GameHost
 
     static List<KeyValuePair<FieldInfo, object>> TakeSnapshot()
     {
-        foreach (Assembly assembly in new[] { typeof(SceneMain).Assembly, typeof(GameObject).Assembly })
+        foreach (System.Type t in GameTypes())
         {
-            foreach (System.Type t in assembly.GetTypes())
-            {
-                if (!t.ContainsGenericParameters)
-                {
-                    RuntimeHelpers.RunClassConstructor(t.TypeHandle);
-                }
-            }
+            RuntimeHelpers.RunClassConstructor(t.TypeHandle);
         }
         List<KeyValuePair<FieldInfo, object>> list = new List<KeyValuePair<FieldInfo, object>>();
         foreach (FieldInfo f in StaticFields())
