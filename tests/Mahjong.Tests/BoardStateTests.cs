@@ -62,7 +62,7 @@ public class BoardStateTests
         {
             return new List<Tile[]>();
         }
-        List<Tile> free = rest.Where(t => B.CanTileBeMoved(t, false, false)).ToList();
+        List<Tile> free = rest.Where(t => B.CanTileBeMoved(t, false, false)).OrderByDescending(t => t.Layer).ToList();
         for (int i = 0; i < free.Count; i++)
         {
             for (int j = i + 1; j < free.Count; j++)
@@ -82,7 +82,8 @@ public class BoardStateTests
         return null;
     }
 
-    // Sets the tile types through the game's objects: a type per planned pair, then the kept tiles' own types.
+    // Sets the tile types through the game's objects: a type per planned pair (repeating past the
+    // tileset's count), then the kept tiles' own types.
     static List<Tile[]> DealAllBut(Tile[] kept, int[] keptTypes)
     {
         List<Tile[]> plan = PlanPairs(B.BoardList.Except(kept).ToList());
@@ -92,7 +93,7 @@ public class BoardStateTests
         {
             foreach (Tile t in groups[g])
             {
-                t.TileType = t.OriginalTileType = g < plan.Count ? g + 1 : keptTypes[g - plan.Count];
+                t.TileType = t.OriginalTileType = g < plan.Count ? g % Main.TheTileset.NumTiles + 1 : keptTypes[g - plan.Count];
                 t.SetupSprite(false);
             }
         }
@@ -272,10 +273,8 @@ public class BoardStateTests
         Assert.Equal(today, groups.DailyBoardData.BoardFile);
         Assert.Contains("Loading board: " + today, Engine.LogLines.Last(l => l.Contains("Loading board")));
 
-        while (B.BoardState == Board.BOARD_STATE.PLAYING)
-        {
-            MatchPairs(1);
-        }
+        Tap(DealAllBut(new Tile[0], new int[0]));
+        Run("wait 1");
         Assert.True(groups.DailyBoardData.Completed);
         Assert.Equal(1, Globals.goalManager.NumDailyExclusiveCompletedBoards);
         Assert.Equal(1, Globals.goalManager.NumCompletedDailyExclusivesInRow);

@@ -291,6 +291,18 @@ public class PlayTests
     }
 
     [Fact]
+    public void ABoardOfAPlaceholderSetOpensAndPlays()
+    {
+        Launch();
+        Run("press SceneMain.ButtonBoards", "click Item-002", "click Item-000", "wait 2");
+        Assert.Equal("new/new-001", SceneMain.Instance.TheBoardList.CurrentBoardData.BoardFile);
+        Assert.Equal(Board.BOARD_STATE.PLAYING, TheBoard.BoardState);
+        Assert.Equal(16, TheBoard.NumTilesInBoard); // the layout of standard 001
+        TapPair(Solution()[0]);
+        Assert.Equal(14, TheBoard.NumTilesLeft);
+    }
+
+    [Fact]
     public void FreeTilesHaveNoTileAboveAndAFreeSide()
     {
         Launch();
