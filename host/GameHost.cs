@@ -83,6 +83,9 @@ public static class GameHost
                     Engine.SendApplicationPause(false);
                     result = string.Empty;
                     break;
+                case "cloud":
+                    result = Cloud(arg);
+                    break;
                 case "slide":
                     result = Slide(arg);
                     break;
@@ -194,6 +197,15 @@ public static class GameHost
         Engine.SetMouse(ScreenPoint(go), false);
         Guard(item.SimulateClick);
         return "clicked " + go.name;
+    }
+
+    // The iCloud plugin's message when keys change in the cloud store: keyValueStoreDidChangeEvent to the
+    // scene's NorvitiaiCloudEvents object, with the changed keys.
+    static string Cloud(string keys)
+    {
+        GameObject go = Find("NorvitiaiCloudEvents");
+        go.SendMessage("keyValueStoreDidChangeEvent", keys.Split(' ', StringSplitOptions.RemoveEmptyEntries).Cast<object>().ToList());
+        return "cloud keys changed: " + keys;
     }
 
     // The message a tk2d button sends: the method (any access) on the first active component of that type, else any.

@@ -8,7 +8,16 @@ public static class Program
     {
         bool offline = Array.IndexOf(args, "--offline") >= 0;
         int platform = Array.IndexOf(args, "--platform");
-        GameHost.Start(offline, platform >= 0 ? Enum.Parse<NorvitiaPlatform.PlatformType>(args[platform + 1], true) : NorvitiaPlatform.PlatformType.GooglePlay);
+        // The platforms the game's SceneLoad has a prefab for.
+        string[] platforms = { "iOS", "GooglePlay", "Amazon", "PC", "MacAppStore", "Web", "WindowsUniversal" };
+        string name = platform < 0 ? "GooglePlay"
+            : platform + 1 < args.Length ? Array.Find(platforms, p => p.Equals(args[platform + 1], StringComparison.OrdinalIgnoreCase)) : null;
+        if (name == null)
+        {
+            Console.Error.WriteLine("unknown platform; the game's platforms are " + string.Join(", ", platforms));
+            return 1;
+        }
+        GameHost.Start(offline, Enum.Parse<NorvitiaPlatform.PlatformType>(name));
         if (Array.IndexOf(args, "--mobile-data") >= 0)
         {
             Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;

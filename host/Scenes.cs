@@ -46,7 +46,7 @@ public static class Scenes
         { "TransformPanelNorvitiaAdBanner", new KeyValuePair<Vector3, bool>(new Vector3(0, -350, PanelZ), false) },
     };
 
-    // Objects that sit inside another field's object (a trailing * matches a prefix).
+    // Objects that sit inside another field's object (a trailing * matches a prefix; the first match counts).
     static readonly Dictionary<string, string> ParentOf = new Dictionary<string, string>
     {
         { "SceneMain.TextTimeShadow", "TextTime" },
@@ -63,6 +63,9 @@ public static class Scenes
         { "PopupMessageBehaviour.SpriteIcon", "TransformIcon" },
         { "NorvitiaAdInterstitial.LabelMessage", "TransformWindow" },
         { "UpgradeBehaviour.LabelNorvitiaMessage", "GoNorvitia" },
+        { "UpgradeBehaviour.LabelPack1Button", "GoPackButtonBuy1" },
+        { "UpgradeBehaviour.LabelPack2Button", "GoPackButtonBuy2" },
+        { "UpgradeBehaviour.LabelPack3Button", "GoPackButtonBuy3" },
         { "UpgradeBehaviour.LabelPack*", "GoUpgrade" },
         { "UpgradeBehaviour.GoPackButtonBuy*", "GoUpgrade" },
         { "UpgradeBehaviour.LabelWaiting", "PanelWaiting" },
@@ -155,8 +158,10 @@ public static class Scenes
         Begin();
         SceneLoad sceneLoad = Root("SceneLoad").AddComponent<SceneLoad>();
         Prefab("SpriteLoad", typeof(tk2dSprite));
-        Prefab("PlatformGooglePlay", typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
-        Prefab("PlatformPc", typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
+        foreach (string platform in new[] { "Amazon", "GooglePlay", "iOS", "MacAppStore", "WindowsUniversal", "Web", "Pc" })
+        {
+            Prefab("Platform" + platform, typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
+        }
         Fill(sceneLoad, 0);
         End();
     }
@@ -300,12 +305,16 @@ public static class Scenes
 
     static void BuildOptions(OptionsBehaviour options)
     {
-        // The checkbox rows: item, collider and toggle on one object; ListSortItems lays them out.
+        // The checkbox rows: item, collider and toggle on one object; ListSortItems lays them out. Each item also
+        // sends its message to the options: CheckedFullscreen for the fullscreen box, ClickedCheckbox for the others.
         options.ListSortItems = new List<Transform>();
         foreach (string name in new[] { "SortOnStars", "QuickMatch", "MatchesLeft", "Time", "Shadows", "Notifications", "Fullscreen", "GameCenter" })
         {
             GameObject row = Child(options.transform, "Checkbox" + name);
-            typeof(OptionsBehaviour).GetField("ItemCheckbox" + name).SetValue(options, row.AddComponent<tk2dUIItem>());
+            tk2dUIItem item = row.AddComponent<tk2dUIItem>();
+            string message = name == "Fullscreen" ? "CheckedFullscreen" : "ClickedCheckbox";
+            item.OnClickUIItem += clicked => options.gameObject.SendMessage(message);
+            typeof(OptionsBehaviour).GetField("ItemCheckbox" + name).SetValue(options, item);
             typeof(OptionsBehaviour).GetField("ColliderCheckbox" + name).SetValue(options, row.AddComponent<BoxCollider>());
             typeof(OptionsBehaviour).GetField("Toggle" + name)?.SetValue(options, row.AddComponent<tk2dUIToggleControl>());
             typeof(OptionsBehaviour).GetField("GoCheckbox" + name)?.SetValue(options, row);

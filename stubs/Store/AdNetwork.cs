@@ -1,4 +1,5 @@
-// Stand-in for the ad networks (IronSource, AdMob): nothing is shown; each request is logged and kept.
+// Stand-in for the ad networks (IronSource, AdMob): nothing is shown, but an interstitial is reported as shown;
+// each request is logged and kept.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,18 +16,18 @@ namespace Store
 
         public static bool ShowInterstitial(string network)
         {
-            Ask("ShowInterstitial " + network);
-            return false;
+            Ask("ShowInterstitial " + network, "shown (blank)");
+            return true;
         }
 
         public static void ShowBanner(string network)
         {
-            Ask("ShowBanner " + network);
+            Ask("ShowBanner " + network, "nothing shown");
         }
 
         public static void HideBanner(string network)
         {
-            Ask("HideBanner " + network);
+            Ask("HideBanner " + network, "nothing shown");
         }
 
         public static void Reset()
@@ -34,10 +35,10 @@ namespace Store
             requests.Clear();
         }
 
-        private static void Ask(string request)
+        private static void Ask(string request, string answer)
         {
             requests.Add(request);
-            Debug.Log("AdNetwork." + request + ": nothing shown");
+            Debug.Log("AdNetwork." + request + ": " + answer);
         }
     }
 }

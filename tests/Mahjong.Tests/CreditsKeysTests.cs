@@ -206,17 +206,13 @@ public class CreditsKeysTests : IDisposable
     public void J34_CloudSync_FirstSilent_ThenPopups_AtMostFour()
     {
         Start();
-        GameObject cloud = GameObject.Find("NorvitiaiCloudEvents");
-        Assert.NotNull(cloud);
         Func<int> popups = () => Main.ThePopupMessageBehaviour.ListQueuedMessages.Count(m => m.Message == Globals.textManager.GetText("CLOUD SYNCED"));
-        cloud.SendMessage("keyValueStoreDidChangeEvent", new List<object> { "save" });
-        Run("wait 0.1");
+        Run("cloud save");
         Assert.Equal(0, popups());
         Assert.False(Globals.options.FirstCloudSync);
         for (int i = 0; i < 6; i++)
         {
-            cloud.SendMessage("keyValueStoreDidChangeEvent", new List<object> { "save" });
-            Run("wait 0.1");
+            Run("cloud save");
         }
         Assert.Equal(4, popups());
         Assert.Contains("LabelMessage: " + Text("CLOUD SYNCED"), Run("show"));

@@ -180,14 +180,15 @@ public class PlatformTests : IDisposable
         // Not the first launch: the startup interstitial, in the feed's network order.
         AdNetwork.Reset();
         Relaunch();
-        Assert.Equal(new[] { "ShowInterstitial admob", "ShowInterstitial ironsource" }, AdNetwork.Requests);
+        Assert.Equal(new[] { "ShowInterstitial admob" }, AdNetwork.Requests);
 
         // A board finished when the completed count is a multiple of numlevelsad4: the finished panel's banner, then an interstitial.
         Globals.goalManager.NumCompletedBoards = 2 * OnlineOptions.numlevelsad4;
+        Globals.options.LastShownFullscreenAd = 0; // past the spacing after the startup one
         AdNetwork.Reset();
         PlayFirstBoard();
         Run("wait 3");
-        Assert.Equal(new[] { "HideBanner admob", "ShowBanner admob", "ShowInterstitial admob", "ShowInterstitial ironsource" }, AdNetwork.Requests.Skip(2));
+        Assert.Equal(new[] { "HideBanner admob", "ShowBanner admob", "ShowInterstitial admob" }, AdNetwork.Requests.Skip(2));
     }
 
     [Fact]
@@ -252,7 +253,9 @@ public class PlatformTests : IDisposable
 
         Globals.options.LastShownFullscreenAd = Globals.GetDateTimeNowAsMinutes() - NorvitiaAdSystem.FULLSCREEN_AD_MINUTES - 0.5f;
         NorvitiaAdSystem.Instance.ShowInterstitial();
-        Assert.Equal(new[] { "ShowInterstitial ironsource", "ShowInterstitial admob" }, AdNetwork.Requests);
+        Assert.Equal(new[] { "ShowInterstitial ironsource" }, AdNetwork.Requests);
+        NorvitiaAdSystem.Instance.ShowInterstitial();
+        Assert.Single(AdNetwork.Requests); // the one just shown starts the spacing again
     }
 
     [Fact]

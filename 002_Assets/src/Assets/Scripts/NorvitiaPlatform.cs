@@ -34,6 +34,7 @@ public class NorvitiaPlatform
 
 	void InitIOS()
 	{
+		if (Globals.sceneLoad.PrefabPlatformiOS != null) UnityEngine.Object.DontDestroyOnLoad(UnityEngine.Object.Instantiate(Globals.sceneLoad.PrefabPlatformiOS));
 	}
 	
 	void InitAndroid()

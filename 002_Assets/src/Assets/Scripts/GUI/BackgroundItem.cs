@@ -95,7 +95,7 @@ public class BackgroundItem : MonoBehaviour
 
 	public string GetFilePath()
 	{
-		return "backgrounds/" + Background.ToLower() + "-2x.jpg";
+		return "backgrounds/" + Background.ToLower() + ( Globals.Is4x ? "-4x" : "-2x" ) + ".jpg";
 	}
 
 	public bool IsFileCached()

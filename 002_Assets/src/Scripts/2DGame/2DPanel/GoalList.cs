@@ -112,6 +112,10 @@ public class GoalList : NorvitiaPanel
                 curGoal.GoalItem.LabelGoalDescription.maxChars = curGoal.GoalItem.LabelGoalDescription.text.Length;
                 curGoal.GoalItem.LabelGoalDescription.Commit();
 
+                curGoal.GoalItem.LabelGoalReward.text = Globals.textManager.GetText("reward", " ") + curGoal.StarReward.ToString();
+                curGoal.GoalItem.LabelGoalReward.maxChars = curGoal.GoalItem.LabelGoalReward.text.Length;
+                curGoal.GoalItem.LabelGoalReward.Commit();
+
                 if (!curGoal.ShowProgress)
                     curGoal.GoalItem.LabelGoalProgress.text = string.Empty;
                 else
