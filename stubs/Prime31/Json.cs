@@ -90,42 +90,16 @@ namespace Prime31
                 case string s:
                     writer.WriteStringValue(s);
                     break;
-                case char c:
-                    writer.WriteStringValue(c.ToString());
-                    break;
                 case bool b:
                     writer.WriteBooleanValue(b);
                     break;
-                case Enum e:
-                    writer.WriteNumberValue(Convert.ToInt64(e, CultureInfo.InvariantCulture));
-                    break;
                 case float f:
-                    if (float.IsFinite(f))
-                    {
-                        writer.WriteNumberValue(f);
-                    }
-                    else
-                    {
-                        writer.WriteStringValue(f.ToString(CultureInfo.InvariantCulture));
-                    }
+                    writer.WriteNumberValue(f);
                     break;
                 case double d:
-                    if (double.IsFinite(d))
-                    {
-                        writer.WriteNumberValue(d);
-                    }
-                    else
-                    {
-                        writer.WriteStringValue(d.ToString(CultureInfo.InvariantCulture));
-                    }
+                    writer.WriteNumberValue(d);
                     break;
-                case decimal m:
-                    writer.WriteNumberValue(m);
-                    break;
-                case ulong u:
-                    writer.WriteNumberValue(u);
-                    break;
-                case sbyte or byte or short or ushort or int or uint or long:
+                case int or long:
                     writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
                     break;
                 case IDictionary dictionary:

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -17,17 +16,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject srcRoot = original as GameObject;
-            if (srcRoot == null && original is Component comp)
-            {
-                srcRoot = comp.gameObject;
-            }
-            if (srcRoot == null)
-            {
-                Object copy = original.ShallowCopy();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject srcRoot = original as GameObject ?? ((Component)original).gameObject;
 
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<(Component, Component)> pairs = new List<(Component, Component)>();
@@ -149,14 +138,6 @@ namespace UnityEngine
                     object c = Copy(item, elementType, map, depth + 1);
                     copy.Add(ReferenceEquals(c, Skip) ? null : c);
                 }
-                return copy;
-            }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type))
-            {
-                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true)
-                    : RuntimeHelpers.GetUninitializedObject(type);
-                CopyFields(type, value, copy, map, depth + 1);
                 return copy;
             }
             return Skip;

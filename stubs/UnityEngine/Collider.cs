@@ -76,23 +76,5 @@ namespace UnityEngine
             get { return m_Radius; }
             set { m_Radius = value; }
         }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 scale = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
-                return new Bounds(transform.position + Vector3.Scale(center, scale), new Vector3(r * 2f, r * 2f, r * 2f));
-            }
-        }
-
-        internal override bool ContainsXY(Vector3 point)
-        {
-            Bounds b = bounds;
-            float dx = point.x - b.center.x;
-            float dy = point.y - b.center.y;
-            return dx * dx + dy * dy <= b.extents.x * b.extents.x;
-        }
     }
 }

@@ -142,14 +142,6 @@ namespace UnityEngine
                 RunCoroutines(false);
                 RunInvokes();
 
-                foreach (MonoBehaviour mb in LiveBehaviours())
-                {
-                    if (IsRunning(mb) && mb.started)
-                    {
-                        CallMessage(mb, "LateUpdate", null);
-                    }
-                }
-
                 RunCoroutines(true);
                 RunDestroys();
                 if (pendingScene != null)

@@ -8,56 +8,6 @@ namespace UnityEngine
         public float m20, m21, m22, m23;
         public float m30, m31, m32, m33;
 
-        public float this[int row, int column]
-        {
-            get
-            {
-                switch (row * 4 + column)
-                {
-                    case 0: return m00;
-                    case 1: return m01;
-                    case 2: return m02;
-                    case 3: return m03;
-                    case 4: return m10;
-                    case 5: return m11;
-                    case 6: return m12;
-                    case 7: return m13;
-                    case 8: return m20;
-                    case 9: return m21;
-                    case 10: return m22;
-                    case 11: return m23;
-                    case 12: return m30;
-                    case 13: return m31;
-                    case 14: return m32;
-                    case 15: return m33;
-                    default: throw new System.IndexOutOfRangeException();
-                }
-            }
-            set
-            {
-                switch (row * 4 + column)
-                {
-                    case 0: m00 = value; break;
-                    case 1: m01 = value; break;
-                    case 2: m02 = value; break;
-                    case 3: m03 = value; break;
-                    case 4: m10 = value; break;
-                    case 5: m11 = value; break;
-                    case 6: m12 = value; break;
-                    case 7: m13 = value; break;
-                    case 8: m20 = value; break;
-                    case 9: m21 = value; break;
-                    case 10: m22 = value; break;
-                    case 11: m23 = value; break;
-                    case 12: m30 = value; break;
-                    case 13: m31 = value; break;
-                    case 14: m32 = value; break;
-                    case 15: m33 = value; break;
-                    default: throw new System.IndexOutOfRangeException();
-                }
-            }
-        }
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 ax = q * new Vector3(s.x, 0f, 0f);
@@ -71,17 +21,10 @@ namespace UnityEngine
             return m;
         }
 
+        // Products and the inverse hand on to System.Numerics, whose matrices are the transpose (row vectors).
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++)
-            {
-                for (int j = 0; j < 4; j++)
-                {
-                    r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
-                }
-            }
-            return r;
+            return From(b.ToNumerics() * a.ToNumerics());
         }
 
         public Vector3 MultiplyPoint(Vector3 p)
@@ -109,62 +52,25 @@ namespace UnityEngine
         {
             get
             {
-                float[,] a = new float[4, 8];
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        a[i, j] = this[i, j];
-                    }
-                    a[i, i + 4] = 1f;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int pivot = c;
-                    for (int r = c + 1; r < 4; r++)
-                    {
-                        if (System.Math.Abs(a[r, c]) > System.Math.Abs(a[pivot, c]))
-                        {
-                            pivot = r;
-                        }
-                    }
-                    if (a[pivot, c] == 0f)
-                    {
-                        return new Matrix4x4();
-                    }
-                    for (int k = 0; k < 8; k++)
-                    {
-                        float t = a[c, k];
-                        a[c, k] = a[pivot, k];
-                        a[pivot, k] = t;
-                    }
-                    float d = a[c, c];
-                    for (int k = 0; k < 8; k++)
-                    {
-                        a[c, k] /= d;
-                    }
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r != c && a[r, c] != 0f)
-                        {
-                            float f = a[r, c];
-                            for (int k = 0; k < 8; k++)
-                            {
-                                a[r, k] -= f * a[c, k];
-                            }
-                        }
-                    }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        m[i, j] = a[i, j + 4];
-                    }
-                }
-                return m;
+                System.Numerics.Matrix4x4 n;
+                return System.Numerics.Matrix4x4.Invert(ToNumerics(), out n) ? From(n) : new Matrix4x4();
             }
+        }
+
+        private System.Numerics.Matrix4x4 ToNumerics()
+        {
+            return new System.Numerics.Matrix4x4(m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33);
+        }
+
+        private static Matrix4x4 From(System.Numerics.Matrix4x4 n)
+        {
+            return new Matrix4x4
+            {
+                m00 = n.M11, m10 = n.M12, m20 = n.M13, m30 = n.M14,
+                m01 = n.M21, m11 = n.M22, m21 = n.M23, m31 = n.M24,
+                m02 = n.M31, m12 = n.M32, m22 = n.M33, m32 = n.M34,
+                m03 = n.M41, m13 = n.M42, m23 = n.M43, m33 = n.M44,
+            };
         }
     }
 }

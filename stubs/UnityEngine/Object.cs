@@ -70,11 +70,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal Object ShallowCopy()
-        {
-            return (Object)MemberwiseClone();
-        }
-
         private static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.destroyed;

@@ -92,7 +92,7 @@ namespace UnityEngine
             return result;
         }
 
-        // '\' '=' control characters and lone UTF-16 halves are written as \uXXXX (a backslash as \\),
+        // '\' '=' and control characters are written as \uXXXX (a backslash as \\),
         // so each entry is one line with a single '=' and any string round-trips.
         private static string Escape(string s)
         {
@@ -103,7 +103,7 @@ namespace UnityEngine
                 {
                     sb.Append("\\\\");
                 }
-                else if (c == '=' || c < ' ' || c == '\u007F' || char.IsSurrogate(c))
+                else if (c == '=' || c < ' ' || c == '\u007F')
                 {
                     sb.Append("\\u").Append(((int)c).ToString("X4"));
                 }

@@ -43,39 +43,15 @@ namespace UnityEngine
             {
                 return null;
             }
-            string[] parts = path.Replace('\\', '/').Split('/', StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 0)
-            {
-                return null;
-            }
-            string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
-            for (int i = 0; i < parts.Length - 1; i++)
-            {
-                if (!Directory.Exists(dir))
-                {
-                    return null;
-                }
-                string part = parts[i];
-                dir = Pick(Directory.GetDirectories(dir), Path.GetFileName, part);
-                if (dir == null)
-                {
-                    return null;
-                }
-            }
+            string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? string.Empty);
             if (!Directory.Exists(dir))
             {
                 return null;
             }
-            string name = parts[parts.Length - 1];
-            return Pick(Directory.GetFiles(dir), Path.GetFileNameWithoutExtension, name);
-        }
-
-        private static string Pick(string[] paths, Func<string, string> nameOf, string name)
-        {
-            return paths
-                .Where(p => string.Equals(nameOf(p), name, StringComparison.OrdinalIgnoreCase))
-                .OrderBy(p => nameOf(p) == name ? 0 : 1)
-                .ThenBy(p => p, StringComparer.Ordinal)
+            string name = Path.GetFileName(path);
+            return Directory.GetFiles(dir)
+                .Where(p => Path.GetFileNameWithoutExtension(p) == name)
+                .OrderBy(p => p, StringComparer.Ordinal)
                 .FirstOrDefault();
         }
     }
