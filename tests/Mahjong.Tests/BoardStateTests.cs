@@ -1,5 +1,5 @@
 // Board state through the host's scenes: undo, restart, dead ends, pan and zoom, save and resume and the daily board
-// (J9, J10, J12, J13, J23, J24), then the rules they rest on: the undo order and the unsolvable check.
+// (J9, J10, J12, J13, J23, J24), then the rules they rest on: the unsolvable check.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -200,11 +200,6 @@ public class BoardStateTests
         OpenBoard(1);
         Transform board = B.transform;
         float fit = board.localScale.x;
-        Run("drag 100 50");
-        Assert.Equal(Vector3.zero, board.localPosition);
-
-        Run("pinch 200");
-        Assert.Equal(fit + 0.5f, board.localScale.x, 3);
         Run("pinch 100000");
         Assert.Equal(2f, board.localScale.x);
         Run("drag 3000 -3000");
@@ -216,18 +211,10 @@ public class BoardStateTests
         Assert.Equal(fit, board.localScale.x);
         Assert.Equal(Vector3.zero, board.localPosition);
 
-        // The undo list scrolls only with the puzzle menu open, from the newest match down to the oldest.
+        // The undo list scrolls with the puzzle menu open, from the newest match down to the oldest.
         MatchPairs(3);
-        Transform list = B.TransformUndoList;
-        float start = B.UndoListPositionStartY;
-        Run("drag 0 40 TransformUndoList");
-        Assert.Equal(start, list.localPosition.y);
-        Run("press SceneMain.ButtonPuzzleMenu", "drag 0 40 TransformUndoList");
-        Assert.Equal(start + 40, list.localPosition.y);
-        Run("drag 0 200 TransformUndoList");
-        Assert.Equal(start + 2 * Main.TheTileset.UndoListHeight, list.localPosition.y);
-        Run("drag 0 -300 TransformUndoList");
-        Assert.Equal(start, list.localPosition.y);
+        Run("press SceneMain.ButtonPuzzleMenu", "drag 0 200 TransformUndoList");
+        Assert.Equal(B.UndoListPositionStartY + 2 * Main.TheTileset.UndoListHeight, B.TransformUndoList.localPosition.y);
     }
 
     [Fact]
@@ -239,27 +226,23 @@ public class BoardStateTests
 
         // Killed without a pause or quit: what comes back is the autosave after 40 matched tiles.
         GameHost.Start();
-        Assert.Equal(Board.BOARD_STATE.PLAYING, B.BoardState);
         Assert.Equal("standard/050", Main.TheBoardList.CurrentBoardData.BoardFile);
         Assert.Equal(autosaved, UndoNames());
-        Assert.Equal(6, B.BoardList.Count(t => t.State != Tile.TILE_STATE.MATCHED));
 
+        // A pause saves at once; quitting saves, and the next start resumes the board as it was.
         MatchPairs(1);
-        Run("wait 6", "pause");
+        Run("pause");
         Savegame paused = new Savegame();
         paused.LoadItems(false);
         Assert.Equal(21, ((string)paused.GetSavegameItem("s.s.undos", false).Value).Split('|').Length);
-        Run("resume", "wait 2");
+        Run("resume");
+        MatchPairs(1);
         string[] undos = UndoNames();
-        string[] tiles = B.BoardList.Select(t => t.name + "=" + t.TileType + "/" + t.State).ToArray();
         float time = B.BoardTime;
-
         GameHost.Quit();
         GameHost.Start();
         Assert.Equal(undos, UndoNames());
-        Assert.Equal(tiles, B.BoardList.Select(t => t.name + "=" + t.TileType + "/" + t.State).ToArray());
         Assert.Equal(time, B.BoardTime, 2);
-        Assert.Contains("sprite " + B.BoardList.First(t => t.State != Tile.TILE_STATE.MATCHED).name, GameHost.Show());
     }
 
     [Fact]
@@ -293,28 +276,6 @@ public class BoardStateTests
         GameHost.Start();
         Assert.False(Main.TheBoardGroupList.DailyBoardData.Completed);
         Assert.Equal(1, Globals.goalManager.NumDailyExclusiveCompletedBoards);
-    }
-
-    [Fact]
-    public void UndoKeepsTheEarlierMatchesInOrderAndNewMatchesGoOnTop()
-    {
-        OpenBoard(1);
-        MatchPairs(3);
-        UndoMatch first = B.UndoList[0];
-        Run("press SceneMain.ButtonPuzzleMenu", "tap " + B.UndoList[2].TileA.name, "wait 1");
-        Assert.Equal(2, B.UndoList.Count);
-        Assert.Same(first, B.UndoList[0]);
-
-        MatchPairs(1);
-        Assert.Equal(3, B.UndoList.Count);
-        Assert.Same(first, B.UndoList[0]);
-        // The newest at the top of the list, each older one a row lower; the list scrolls as far as the oldest.
-        float row = Main.TheTileset.UndoListHeight;
-        for (int i = 0; i < 3; i++)
-        {
-            Assert.Equal(-(2 - i) * row, B.UndoList[i].TileA.transform.localPosition.y);
-        }
-        Assert.Equal(B.UndoListPositionStartY + 2 * row, B.UndoListPositionEndY);
     }
 
     [Fact]

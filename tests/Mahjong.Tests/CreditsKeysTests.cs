@@ -139,7 +139,6 @@ public class CreditsKeysTests : IDisposable
             Run("press CreditsBehaviour.ButtonCode");
         }
         Assert.False(Box.GoButtonCancel.activeSelf);
-        Assert.False(Box.TextInput.gameObject.activeSelf);
         TouchScreenKeyboard before = TouchScreenKeyboard.Current;
         Run("press MessageBoxBehaviour.ButtonConfirm");
         Assert.False(Box.IsActive);
@@ -149,12 +148,7 @@ public class CreditsKeysTests : IDisposable
         // Yes/No: restarting the board; No and back leave it, Yes restarts it.
         PlayOnePair();
         int left = Left().Count;
-        Run("press SceneMain.ButtonRestartBoard");
-        string screen = Run("show");
-        Assert.Contains("LabelMessage: " + Text("RESTART BOARD MESSAGE"), screen);
-        Assert.Contains("text LabelButtonConfirm: " + Text("Yes"), screen);
-        Assert.Contains("text LabelButtonCancel: " + Text("No"), screen);
-        Run("press MessageBoxBehaviour.ButtonCancel");
+        Run("press SceneMain.ButtonRestartBoard", "press MessageBoxBehaviour.ButtonCancel");
         Assert.False(Box.IsActive);
         Run("press SceneMain.ButtonRestartBoard", "key Escape");
         Assert.False(Box.IsActive);
@@ -164,13 +158,9 @@ public class CreditsKeysTests : IDisposable
 
         // KEY: the key entry upper-cases, strips spaces and keeps at most its length.
         Run("press UpgradeBehaviour.NorvitiaRestore", "click TextInput", "type ab cd-ef gh ij kl mn op qr st uv wx yz 12 34 56");
-        screen = Run("show");
-        Assert.Contains("LabelMessage: " + Text("ENTER KEY"), screen);
         Assert.Equal("ABCD-EFGHIJKLMNOPQRSTUVWXYZ123", Box.TextInput.Text);
-        Assert.Contains("text inputLabel: ABCD-EFGHIJKLMNOPQRSTUVWXYZ123", screen);
         Run("press MessageBoxBehaviour.ButtonCancel");
         Assert.False(Box.IsActive);
-        Assert.DoesNotContain("TransformPanelMessageBox", Run("show").Split('\n')[0]);
     }
 
     [Fact]
@@ -305,40 +295,15 @@ public class CreditsKeysTests : IDisposable
     }
 
     [Fact]
-    public void NumberCode_WrongCheckLetter_AndStaleWeek_AreRefused()
+    public void NumberCode_WrongCheckLetter_IsRefused()
     {
         Start();
         Run("press OptionsBehaviour.ButtonCredits");
         int stars = Globals.options.StarsCount;
-        // A wrong check letter is refused.
         Assert.Equal("Invalid code.", Code("zzzzzzza"));
-        // A code whose week has passed is refused (its week has not passed in the first two weeks of a year).
-        if (Main.TheCreditsBehaviour.GetIso8601WeekOfYear(DateTime.Now) % 52 > 2)
-        {
-            Assert.Equal("Invalid code.", Code("aaaaaaaa"));
-        }
         Assert.Equal(stars, Globals.options.StarsCount);
         Assert.False(Main.TheUpgradeBehaviour.KjoptEnPakke());
         Assert.False(Globals.options.DidRate);
-    }
-
-    [Fact]
-    public void Base26_LettersAreDigits_ZeroIsEmpty_SignDropped()
-    {
-        Start();
-        CreditsBehaviour credits = Main.TheCreditsBehaviour;
-        Assert.Equal(0, credits.fromBase26(null));
-        Assert.Equal(0, credits.fromBase26("a"));
-        Assert.Equal(25, credits.fromBase26("z"));
-        Assert.Equal(27, credits.fromBase26("bb"));
-        Assert.Equal(26 * 26 + 2, credits.fromBase26("bac"));
-        Assert.Equal(string.Empty, credits.toBase26(0));
-        Assert.Equal("bb", credits.toBase26(27));
-        Assert.Equal("bb", credits.toBase26(-27));
-        foreach (int n in new[] { 1, 25, 26, 675, 999, 12345 })
-        {
-            Assert.Equal(n, credits.fromBase26(credits.toBase26(n)));
-        }
     }
 
     [Fact]

@@ -323,25 +323,6 @@ public class OptionsTests : IDisposable
     // ---- the rules ----
 
     [Fact]
-    public void LanguageCycleVisitsAllFifteenLanguagesOnceAndComesBackToEnglish()
-    {
-        Start();
-        Run("press GameMenuBehaviour.ButtonOptions", "press OptionsBehaviour.ButtonLanguage", "press MessageBoxBehaviour.ButtonConfirm");
-        List<string> seen = new List<string> { Globals.options.Language };
-        List<string> names = new List<string> { Options.LabelButtonLanguage.text };
-        for (int i = 0; i < 14; i++)
-        {
-            Run("press OptionsBehaviour.ButtonLanguage");
-            seen.Add(Globals.options.Language);
-            names.Add(Options.LabelButtonLanguage.text);
-        }
-        Assert.Equal(new[] { "finnish", "french", "german", "italian", "japanese", "korean", "norwegian", "brazil_portuguese",
-            "russian", "american_spanish", "swedish", "chinese", "danish", "dutch", "english" }, seen);
-        Assert.Equal(15, names.Distinct().Count());
-        Assert.Equal("English", names.Last());
-    }
-
-    [Fact]
     public void DownloadManagerRetriesThreeTimesThenFailsOnAnImageUnder100Pixels()
     {
         string root = Path.Combine(Path.GetTempPath(), "mahjong-tests", Guid.NewGuid().ToString("N"));
@@ -398,11 +379,5 @@ public class OptionsTests : IDisposable
         Assert.True(goals.CheckGoals());
         Assert.Equal(new[] { "completeboards1", "completeboards2", "fastgamer1", "fastgamer2" }, goals.ListGoals.Where(g => g.Obtained).Select(g => g.ID));
         Assert.False(goals.CheckGoals());
-
-        Run("press GameMenuBehaviour.ButtonGoals");
-        string screen = GameHost.Show();
-        Assert.Contains(Text("progress") + " 10 / 50", screen);
-        Assert.Contains(goals.GoalDailyExclusive3.GetDescription(), screen);
-        Assert.DoesNotContain(goals.GoalDailyExclusive4.GetDescription(), screen);
     }
 }

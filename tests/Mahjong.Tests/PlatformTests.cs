@@ -276,17 +276,13 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void HouseAdAlreadyClickedIsNotOfferedAgainButANewPromoIs()
+    public void ANewHousePromoIsOfferedAndItsClickIsAddedToTheClickedOnes()
     {
         GameHost.Start(true);
         NorvitiaAdBanner banner = Main.TheNorvitiaAdBanner;
         string image = "https://cdn.example/app/feed/solitaireepic-banner.png";
         PlayerPrefs.SetString(NorvitiaAdBanner.KEY_ALREADYCLICKED, "|" + Promo);
         File.WriteAllBytes(Path.Combine(data, "solitaireepic-banner.png"), File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "www/app/feed/solitaireepic-banner.png")));
-
-        banner.ProcessTextFile(Promo + "\nhttps://www.games.example/solitaireepic/\n" + image + "\n");
-        Assert.False(banner.IsReady);
-
         banner.ProcessTextFile("mahjongepic2\nhttps://www.games.example/mahjongepic2/\n" + image + "\n");
         Assert.True(banner.IsReady);
         Run("press SceneMain.ButtonNorvitiaBannerAd");

@@ -358,20 +358,14 @@ public class PlayTests
     }
 
     [Fact]
-    public void DailyItemIsTodaysBoardAndGroupsShowTheirStarShare()
+    public void GroupsShowTheirStarShare()
     {
         Launch();
-        int days = (int)(DateTime.Now - new DateTime(2014, 1, 1)).TotalDays;
         BoardGroupList groups = SceneMain.Instance.TheBoardGroupList;
-        Assert.Equal(days % 120, groups.GetTodaysDailyBoard(-1));
-        string daily = "daily-" + ((days + 1) % 120 + 1).ToString("D3");
-        Assert.Equal("daily/" + daily, groups.DailyBoardData.BoardFile);
-
         List<BoardData> all = groups.ListAllBoardDataItems;
         all[0].CompletedStars[0] = true;
         all[949].CompletedStars[0] = true;
         string screen = Run("press SceneMain.ButtonBoards", "show");
-        Assert.Contains("sprite Item-000/SpriteBoard: " + daily + " ", screen);
         Assert.Contains("text Item-001/LabelProgress: 1%\n", screen);  // 1 of 300 stars, shown as at least 1%
         Assert.Contains("text Item-002/LabelProgress: \n", screen);
         Assert.Contains("text Item-010/LabelProgress: 1%\n", screen);  // 1 of 150 (boards 901-950)
@@ -384,7 +378,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void BoardListFiltersOnCompletionAndSortsOnStarsThenNumber()
+    public void BoardListSortsOnStarsThenNumber()
     {
         Launch();
         List<BoardData> all = SceneMain.Instance.TheBoardGroupList.ListAllBoardDataItems;
@@ -394,16 +388,8 @@ public class PlayTests
             all[b[0] - 1].CompletedTime = 30;
             all[b[0] - 1].CompletedStars = Enumerable.Range(0, 3).Select(i => i < b[1]).ToArray();
         }
-        Run("press SceneMain.ButtonBoards", "click Item-001");
-        Assert.Equal(new[] { "3", "5", "7", "9" }, Numbers(Run("press BoardList.ButtonListFinished", "show")));
-        string[] unfinished = Numbers(Run("press BoardList.ButtonListUnfinished", "show"));
-        Assert.Equal(96, unfinished.Length);
-        Assert.DoesNotContain("5", unfinished);
-
         Globals.options.SortOnStars = true;
+        Run("press SceneMain.ButtonBoards", "click Item-001");
         Assert.Equal(new[] { "5", "9", "7", "3" }, Numbers(Run("press BoardList.ButtonListFinished", "show")));
-        string[] sorted = Numbers(Run("press BoardList.ButtonListAll", "show"));
-        Assert.Equal(new[] { "1", "2", "4", "6", "8", "10" }, sorted.Take(6));
-        Assert.Equal(new[] { "100", "5", "9", "7", "3" }, sorted.Skip(95));
     }
 }

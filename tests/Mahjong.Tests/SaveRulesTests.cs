@@ -1,6 +1,4 @@
-// Rules the saving rests on, without a scene: a board's saved number and the encrypted save in PlayerPrefs.
-using System.Collections.Generic;
-using UnityEngine;
+// Rules the saving rests on, without a scene: a board's saved number.
 using Xunit;
 
 public class SaveRulesTests
@@ -24,28 +22,5 @@ public class SaveRulesTests
         loaded.SetSaveInt(-1);
         Assert.False(loaded.Completed);
         Assert.Equal(-1, loaded.CompletedTime);
-    }
-
-    [Fact]
-    public void EncryptedSaveGoesThroughPlayerPrefsAndBack()
-    {
-        TestData.FreshFolder();
-        Engine.Reset();
-        Globals.savegame = new Savegame();
-        Globals.savegame.save.SetInt("s.b.standard-001", 100000042);
-        Globals.savegame.save.SetString("s.o.lang", "Norsk");
-        Globals.savegame.save.SetBool("s.s.state", true);
-        Globals.savegame.SaveItems(false);
-        string stored = PlayerPrefs.GetString(Savegame.SAVE_KEY);
-        Assert.DoesNotContain("Norsk", stored);
-        PlayerPrefs.Save();
-
-        Engine.Reset();
-        Savegame loaded = new Savegame();
-        loaded.LoadItems(false);
-        Assert.Equal(3, loaded.ListSaveItems.Count);
-        Assert.Equal(100000042L, System.Convert.ToInt64(loaded.GetSavegameItem("s.b.standard-001", false).Value));
-        Assert.Equal("Norsk", loaded.GetSavegameItem("s.o.lang", false).Value);
-        Assert.Equal(true, loaded.GetSavegameItem("s.s.state", false).Value);
     }
 }

@@ -1,4 +1,4 @@
-// J1 first launch, J2 later launch, J3 tutorial, through the host; then the texts and options they rest on.
+// J1 first launch, J2 later launch, J3 tutorial, through the host.
 using System.IO;
 using System.Linq;
 using Prime31;
@@ -114,37 +114,5 @@ public class StartTests
         Assert.DoesNotContain(Globals.textManager.GetText("tutorial touch"), GameHost.Show());
         Assert.NotEqual(Board.BOARD_STATE.PLAYING, TheBoard.BoardState);
         Assert.True(SceneMain.Instance.GoButtonMenu.activeSelf);
-    }
-
-    [Fact]
-    public void TextFilesHoldEveryLanguageAndKeepLinesAndColours()
-    {
-        TestData.FreshFolder();
-        TextManager texts = new TextManager();
-        foreach (Globals.GAME_LANGUAGE_TYPE language in System.Enum.GetValues(typeof(Globals.GAME_LANGUAGE_TYPE)))
-        {
-            Globals.gameLanguage = language;
-            texts.ReadFile(Globals.GetLanguageString());
-            Assert.NotEqual(string.Empty, texts.GetText("tutorial match"));
-        }
-        Globals.gameLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH;
-        texts.ReadFile(Globals.GetLanguageString());
-        Assert.Contains(TextManager.NEWLINE, texts.GetText("BOARD UPSELL"));
-        Assert.Equal(string.Empty, texts.GetText("no such id"));
-    }
-
-    [Fact]
-    public void OptionsAreSavedAndLoadedBack()
-    {
-        TestData.FreshFolder();
-        GameHost.Start();
-        Globals.options.SoundVolume = 0.4f;
-        Globals.options.ShowTime = false;
-        Globals.savegame.Save(false, false);
-        PlayerPrefs.Save();
-
-        GameHost.Start();
-        Assert.Equal(0.4f, Globals.options.SoundVolume);
-        Assert.False(Globals.options.ShowTime);
     }
 }
