@@ -1,5 +1,7 @@
 // The host's console: starts the game, then reads commands from standard input, one a line, and prints what they show.
 using System;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -9,7 +11,8 @@ public static class Program
         bool offline = Array.IndexOf(args, "--offline") >= 0;
         int platform = Array.IndexOf(args, "--platform");
         // The platforms the game's SceneLoad has a prefab for.
-        string[] platforms = { "iOS", "GooglePlay", "Amazon", "PC", "MacAppStore", "Web", "WindowsUniversal" };
+        string[] platforms = Enum.GetNames<NorvitiaPlatform.PlatformType>()
+            .Where(n => typeof(SceneLoad).GetField("PrefabPlatform" + n, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) != null).ToArray();
         string name = platform < 0 ? "GooglePlay"
             : platform + 1 < args.Length ? Array.Find(platforms, p => p.Equals(args[platform + 1], StringComparison.OrdinalIgnoreCase)) : null;
         if (name == null)

@@ -158,9 +158,13 @@ public static class Scenes
         Begin();
         SceneLoad sceneLoad = Root("SceneLoad").AddComponent<SceneLoad>();
         Prefab("SpriteLoad", typeof(tk2dSprite));
-        foreach (string platform in new[] { "Amazon", "GooglePlay", "iOS", "MacAppStore", "WindowsUniversal", "Web", "Pc" })
+        // A platform prefab for each of SceneLoad's PrefabPlatform fields.
+        foreach (FieldInfo f in typeof(SceneLoad).GetFields())
         {
-            Prefab("Platform" + platform, typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
+            if (f.Name.StartsWith("PrefabPlatform"))
+            {
+                Prefab(f.Name.Substring("Prefab".Length), typeof(NorvitiaNetwork), typeof(NorvitiaAdSystem), typeof(NorvitiaIapSystem));
+            }
         }
         Fill(sceneLoad, 0);
         End();
