@@ -242,7 +242,7 @@ public class UpgradeBehaviour : NorvitiaPanel
 		LabelWaiting.maxChars = LabelWaiting.text.Length;
 		LabelWaiting.Commit();
 
-		TransformSpriteWaiting.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+		TransformSpriteWaiting.localRotation = Quaternion.identity;
 		RotatingWaiting = true;
 		PanelWaiting.SetActive(true);
 	}

@@ -225,6 +225,10 @@ public class OptionsTests : IDisposable
         Assert.Contains(Globals.goalManager.GoalCompleteBoards1.GetDescription(), screen);
         Assert.Contains(Text("progress") + " 0 / 3", screen);
         Assert.Contains(Text("reward") + " 3", screen);
+        Globals.options.StarsCount = 250; // starman6 appears at 250 stars
+        Run("press GameMenuBehaviour.ButtonGoals", "press GameMenuBehaviour.ButtonGoals");
+        Assert.Equal(Globals.goalManager.GoalStarman6.GetDescription(), Globals.goalManager.GoalStarman6.GoalItem.LabelGoalDescription.text);
+        Globals.options.StarsCount = 0;
 
         Run("press GameMenuBehaviour.ButtonGoals");
         PlayBoard();
@@ -264,7 +268,9 @@ public class OptionsTests : IDisposable
     {
         Start();
         string weekly = Text("notification weekly").Replace("#", Globals.GAMENAME);
-        Assert.Equal(new long[] { 7, 10, 14 }, EtceteraAndroid.ScheduledNotifications.Values.Select(n => (n.secondsFromNow + 3600) / 86400));
+        DateTime now = DateTime.Now;
+        DateTime from = now.Hour < 10 || now.Hour > 22 ? now.Date.AddHours(11) : now; // outside 10:00 to 22:00 the game counts from 11:00
+        Assert.Equal(new double[] { 7, 10, 14 }, EtceteraAndroid.ScheduledNotifications.Values.Select(n => Math.Round((now.AddSeconds(n.secondsFromNow) - from).TotalDays)));
         Assert.All(EtceteraAndroid.ScheduledNotifications.Values, n => Assert.Equal(weekly, n.subtitle));
 
         Run("press GameMenuBehaviour.ButtonOptions", "click CheckboxNotifications", "press GameMenuBehaviour.ButtonOptions");
@@ -295,6 +301,12 @@ public class OptionsTests : IDisposable
         Assert.Contains(sound.AudioSources, s => (s.clip == sound.SoundTileHit1 || s.clip == sound.SoundTileHit2) && s.volume == 0.3f);
         Assert.Contains(sound.AudioSources, s => s.clip == sound.SoundTileMatch && s.volume == 0.3f);
         Assert.Contains(sound.AudioSources, s => s.clip == sound.SoundHint && s.volume == 0.3f && s.isPlaying);
+
+        MusicPlayer player = Main.TheMusicPlayer;
+        player.Songs = new[] { player.Songs[0], null, player.Songs[1] };
+        player.PickRandomSong = true;
+        Run("wait 20"); // random songs go on past an empty entry once the others have played
+        Assert.True(music.isPlaying);
     }
 
     [Fact]
@@ -306,8 +318,19 @@ public class OptionsTests : IDisposable
         Assert.DoesNotContain(Engine.AllGameObjects, g => g.name == "CheckboxFullscreen");
         Transform boards = Main.TheGameMenuBehaviour.ListButtons[0].transform;
         Assert.Equal(new Vector2(-462, 310), (Vector2)boards.localPosition);
-        Run("resize 800 600");
+        GameObject label = new GameObject("AnchoredLabel"); // no anchor, so it keeps its place plus the offsets
+        label.transform.localPosition = new Vector3(100, 50, 0);
+        GuiAnchor anchor = label.AddComponent<GuiAnchor>();
+        anchor.anchorOffset = new Vector2(10, 5);
+        anchor.tk2dTextMesh = label.AddComponent<tk2dTextMesh>();
+        anchor.tk2dTextMesh.text = "abc";
+        anchor.tk2dUIScrollableArea = label.AddComponent<tk2dUIScrollableArea>();
+        anchor.tk2dUIScrollableAreaVisibleAreaLengthSubtract = 100;
+        Run("wait 1", "resize 800 600");
         Assert.Equal(new Vector2(-350, 226), (Vector2)boards.localPosition);
+        Vector2 text = anchor.tk2dTextMesh.GetEstimatedMeshBoundsForString("abc").size;
+        Assert.Equal(new Vector2(110 + text.x, 55 + text.y), (Vector2)label.transform.localPosition);
+        Assert.Equal(500, anchor.tk2dUIScrollableArea.VisibleAreaLength); // Y axis: the height less 100
         Assert.Equal(610, SceneMain.POSITION_MAIN_PANEL_HIDE.y);
 
         GameHost.Start(false, NorvitiaPlatform.PlatformType.PC);
@@ -374,6 +397,7 @@ public class OptionsTests : IDisposable
     {
         Start();
         GoalManager goals = Globals.goalManager;
+        Assert.False(goals.CheckGoals()); // no board completed: no fastest time yet
         goals.NumCompletedBoards = 10;
         goals.FastestTimeOnAnyBoard = 100;
         Assert.True(goals.CheckGoals());

@@ -165,6 +165,12 @@ public class PlayTests
         Run("press BoardList.ButtonListAll", "press GameMenuBehaviour.ButtonOptions", "click CheckboxSortOnStars", "press GameMenuBehaviour.ButtonOptions");
         string[] sorted = Numbers(Run("press SceneMain.ButtonBoards", "click Item-001", "show"));
         Assert.Equal(Enumerable.Range(2, 99).Select(n => n.ToString()).Append("1"), sorted);
+
+        BoardData second = SceneMain.Instance.TheBoardGroupList.ListAllBoardDataItems[1];
+        second.Completed = true; // kept completed without a star
+        second.CompletedTime = 30;
+        string finished = Run("press BoardList.ButtonListFinished", "show");
+        Assert.Single(finished.Split('\n'), l => l.Contains("SpriteStar"));
     }
 
     [Fact]

@@ -220,7 +220,9 @@ public class Board : NorvitiaMonoBehaviour
             }
 
         } catch (Exception) {
-
+            // saved tiles or undos that don't fit: no board in play, rather than a half-built one
+            ClearBoard();
+            BoardState = BOARD_STATE.NONE;
         }
     }
 
@@ -443,7 +445,7 @@ public class Board : NorvitiaMonoBehaviour
                 {
                     Tile xTile = x.transform.GetComponent<Tile>();
                     Tile yTile = y.transform.GetComponent<Tile>();
-                    if (xTile == null) return -1;
+                    if (xTile == null) return yTile == null ? 0 : -1;
                     if (yTile == null) return 1;
                     float xd = 0;
                     float yd = 0;
@@ -932,6 +934,7 @@ public class Board : NorvitiaMonoBehaviour
         {
             UndoMatch undo = UndoList[i];
             removeList.Add(undo);
+            NumTilesLeft += 2;
             if (undo.TileA.Layer != undo.TileA.OriginalLayer || undo.TileA.Row != undo.TileA.OriginalRow || undo.TileA.Column != undo.TileA.OriginalColumn)
             {
                 undo.TileA.Layer = undo.TileA.OriginalLayer;

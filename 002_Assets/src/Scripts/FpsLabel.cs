@@ -39,7 +39,7 @@ public class FpsLabel : MonoBehaviour
         for ( ;; )
         {
             // Calculate the FPS
-            float fps = accum / frames;
+            float fps = frames > 0 ? accum / frames : 0f;
 
             theFrameRate = fps;
             sFPS = fps.ToString( "f" + Mathf.Clamp( nbDecimal, 0, 10 ) );

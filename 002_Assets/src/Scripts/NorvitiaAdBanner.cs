@@ -45,7 +45,7 @@ public class NorvitiaAdBanner : MonoBehaviour
 
             PromoId = splitText[0].ToLower();
 
-            if (!alreadyClicked.Contains(PromoId)) 
+            if (!(alreadyClicked + "|").Contains("|" + PromoId + "|")) 
             {
                 openUrl = splitText[1];
                 imageUrl = splitText[2];
@@ -56,7 +56,7 @@ public class NorvitiaAdBanner : MonoBehaviour
                     {
                         if (splitText[i].ToLower().Contains(Globals.options.Language.ToLower())) 
                         {
-                            imageUrl = splitText[i].ToLower().Replace(Globals.options.Language.ToLower() + "=", string.Empty);
+                            imageUrl = splitText[i].Substring(splitText[i].IndexOf('=') + 1);
                         }
                     }
                 }
@@ -117,6 +117,7 @@ public class NorvitiaAdBanner : MonoBehaviour
 
 
                     finished = true;
+                    downloadingFile.Dispose();
                     downloadingFile = null;
 
                     if (theError == null && theTexture != null) 

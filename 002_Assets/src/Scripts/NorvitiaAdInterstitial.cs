@@ -132,7 +132,7 @@ public class NorvitiaAdInterstitial : MonoBehaviour
             string alreadyClicked = PlayerPrefs.GetString(KEY_ALREADYCLICKED);
             promoId = splitText[0].ToLower();
 
-            if (!alreadyClicked.Contains(promoId)) 
+            if (!(alreadyClicked + "|").Contains("|" + promoId + "|")) 
             {
                 openUrl = splitText[1];
                 imageUrl = splitText[2];
@@ -144,7 +144,7 @@ public class NorvitiaAdInterstitial : MonoBehaviour
                     {
                         if (i < splitText.GetUpperBound(0) && splitText[i].ToLower().Contains(Globals.options.Language.ToLower())) 
                         {
-                            imageUrl = splitText[i].ToLower().Replace(Globals.options.Language.ToLower() + "=", string.Empty);
+                            imageUrl = splitText[i].Substring(splitText[i].IndexOf('=') + 1);
                             messageText = splitText[i + 1].Replace("\\n", "\n");
                         }
                     }
@@ -210,6 +210,7 @@ public class NorvitiaAdInterstitial : MonoBehaviour
 
 
                     finished = true;
+                    downloadingFile.Dispose();
                     downloadingFile = null;
 
                     if (theError == null && theTexture != null) 

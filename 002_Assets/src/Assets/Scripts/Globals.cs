@@ -521,7 +521,7 @@ public static class Globals
 	{
 		string os = SystemInfo.operatingSystem;
 
-		return os.Contains("iPhone OS 1") || os.Contains("iPhone OS 2") || os.Contains("iPhone OS 3") || os.Contains("iPhone OS 4");
+		return os.Contains("iPhone OS 1.") || os.Contains("iPhone OS 2") || os.Contains("iPhone OS 3") || os.Contains("iPhone OS 4");
 	}
 
 	//Determines if the device running the game is running iOS5 or below
@@ -529,7 +529,7 @@ public static class Globals
 	{
 		string os = SystemInfo.operatingSystem;
 		
-		return os.Contains("iPhone OS 1") || os.Contains("iPhone OS 2") || os.Contains("iPhone OS 3") || os.Contains("iPhone OS 4") || os.Contains("iPhone OS 5");
+		return os.Contains("iPhone OS 1.") || os.Contains("iPhone OS 2") || os.Contains("iPhone OS 3") || os.Contains("iPhone OS 4") || os.Contains("iPhone OS 5");
 	}
 	
 	//Determines if the device running the game supports a HD version of the game

@@ -55,6 +55,8 @@ public class GuiAnchor : MonoBehaviour
 	public float tk2dTextMeshMaxWordSize = 0f;
 	
 	private Transform __transform = null;
+	// The offsets Setup last added to the position; an axis with no anchor takes them off before adding them again.
+	private Vector3 appliedOffset = Vector3.zero;
 	private Transform trans
 	{
 		get
@@ -208,6 +210,10 @@ public class GuiAnchor : MonoBehaviour
 			{
 				dimension = tk2dCamera.ScreenExtents.width - tk2dUIScrollableAreaVisibleAreaLengthSubtract;
 			}
+			else
+			{
+				dimension = Mathf.Abs(tk2dCamera.ScreenExtents.height) - tk2dUIScrollableAreaVisibleAreaLengthSubtract;
+			}
 			tk2dUIScrollableArea.VisibleAreaLength = dimension;
 		}
 		
@@ -229,11 +235,12 @@ public class GuiAnchor : MonoBehaviour
 		{
 			Vector2 estimatedMeshBoundsSizeBeforeWordWrap = tk2dTextMesh.GetEstimatedMeshBoundsForString(tk2dTextMesh.text).size;
 			
-			Vector3 originalTransformPosition = trans.localPosition;
 			UpdateTransform();
+			Vector3 originalTransformPosition = trans.localPosition;
 			
 			originalTransformPosition.x += (int)(estimatedMeshBoundsSizeBeforeWordWrap.x * tk2dTextMeshPercentageDimensions.x);
 			originalTransformPosition.y += (int)(estimatedMeshBoundsSizeBeforeWordWrap.y * tk2dTextMeshPercentageDimensions.y);
+			appliedOffset += originalTransformPosition - trans.localPosition;
 			
 			trans.localPosition = originalTransformPosition;
 			
@@ -297,7 +304,7 @@ public class GuiAnchor : MonoBehaviour
 					xPosition = xRight;
 					break;
 				case AnchorHorizontal.None:
-					xPosition = originalPosition.x;
+					xPosition = originalPosition.x - appliedOffset.x;
 					break;
 			}
 			
@@ -313,7 +320,7 @@ public class GuiAnchor : MonoBehaviour
 					yPosition = yBottom;
 					break;
 				case AnchorVertical.None:
-					yPosition = originalPosition.y;
+					yPosition = originalPosition.y - appliedOffset.y;
 					break;
 			}
 			
@@ -321,7 +328,8 @@ public class GuiAnchor : MonoBehaviour
 		
 			Vector3 correctedPosition = Vector3.zero;
 			
-			correctedPosition = newPosition + new Vector3(anchorOffsetUsePercentageX ? (int)(anchorOffset.x * width) : anchorOffset.x, anchorOffsetUsePercentageY ? (int)(anchorOffset.y * height) : anchorOffset.y, 0); 
+			appliedOffset = new Vector3(anchorOffsetUsePercentageX ? (int)(anchorOffset.x * width) : anchorOffset.x, anchorOffsetUsePercentageY ? (int)(anchorOffset.y * height) : anchorOffset.y, 0);
+			correctedPosition = newPosition + appliedOffset; 
 			
 			Vector3 currentTransformPosition = trans.localPosition;
 			if (currentTransformPosition != correctedPosition) 

@@ -33,6 +33,10 @@ public class Keytk2dUITextInput : tk2dUITextInput
 					}
 					FormatTextForDisplay(text);
 				}
+				else
+				{
+					FormatTextForDisplay(text);
+				}
 				if (isSelected)  
 				{
                     SetCursorPosition();

@@ -48,7 +48,12 @@ namespace Norvitia
                 {
                     if (outData[a] == null)
                         throw new System.Exception("DeserializeFillData: Every index in outData[] must be created before passing it as a parameter");
-                    string[] pairs = fields[c].Split(new string[] { "::" }, StringSplitOptions.None);
+                    string[] pairs = fields[c].Split(new string[] { "::" }, 2, StringSplitOptions.None);
+                    if (pairs.Length == 1 && c > 0) // the rest of a string value that holds the field separator
+                    {
+                        container.fieldValues[container.fieldValues.Count - 1] += FieldSeparator + fields[c].TrimEnd();
+                        continue;
+                    }
                     if (string.IsNullOrEmpty(pairs[0]))
                         throw new System.Exception("DeserializeFillData: Name field is empty. Index: " + a + ", " + c);
                     if (string.IsNullOrEmpty(pairs[1]))

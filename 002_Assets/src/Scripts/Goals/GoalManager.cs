@@ -198,7 +198,7 @@ public class GoalManager
             return false;
 
         if (g.GoalProgress == Goal.GOAL_PROGRESS.FASTEST_TIME_COMPLETED)
-            return g.GetGoalProgress() <= g.GoalValue;
+            return g.GetGoalProgress() > 0 && g.GetGoalProgress() <= g.GoalValue; // zero: no board completed yet
 
         return g.GetGoalProgress() >= g.GoalValue;
     }

@@ -303,7 +303,7 @@ public class CreditsBehaviour : NorvitiaPanel
 		if (www != null)
 		{
 			Globals.Log(www.text);
-			SceneMain.Instance.TheMessageBoxBehaviour.Show(MessageBoxBehaviour.MSGBOX_TYPE.OK, www.text.ToLower() == "success" ? "Success!" : "'" + www.text + "'", Globals.textManager.GetText("OK", string.Empty), string.Empty, string.Empty, null);
+			SceneMain.Instance.TheMessageBoxBehaviour.Show(MessageBoxBehaviour.MSGBOX_TYPE.OK, www.text.ToLower() == "success" ? "Success!" : "'" + (string.IsNullOrEmpty(www.error) ? www.text : www.error) + "'", Globals.textManager.GetText("OK", string.Empty), string.Empty, string.Empty, null);
 		}
 	}
 	private IEnumerator ThreadSendSave(string save)

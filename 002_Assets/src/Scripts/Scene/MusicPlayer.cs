@@ -62,7 +62,7 @@ public class MusicPlayer : MonoBehaviour
 		PreviousSongs.Add(CurrentIndex);
 		
 		// reset previous list
-		if (PreviousSongs.Count-1>=Songs.GetUpperBound(0))
+		if (PreviousSongs.Count>=System.Array.FindAll(Songs, song => song!=null).Length)
 		{
 			PreviousSongs = new List<int>();
 		}

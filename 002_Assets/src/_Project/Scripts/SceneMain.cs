@@ -708,7 +708,7 @@ public class SceneMain : MonoBehaviour
 				NorvitiaAdSystem.Instance.ShowBannerAd(true, false);
 			}
 			TextTime.gameObject.SetActive(false);
-			if(NorvitiaAdSystem.Instance.isShowingBannerAd) {
+			if(NorvitiaAdSystem.Instance != null && NorvitiaAdSystem.Instance.isShowingBannerAd) {
 				TransformPanelFinishedWindow.SetY(5);
 			}
 			else {

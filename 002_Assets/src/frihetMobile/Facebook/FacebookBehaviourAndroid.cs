@@ -81,6 +81,7 @@ public class FacebookBehaviourAndroid : FacebookBehaviour
     void	sessionOpenedEvent ()
     {
         Debug.Log ( "Successfully logged in to Facebook" );
+		loginFailedCount = 0;
 
         if ( userRequestedLogin )
         {

@@ -63,7 +63,7 @@ public class BoardData
 		string tV = theValue.ToString().PadLeft(9, '0');
 		try
 		{
-			CompletedTime = int.Parse(tV.Substring(4));
+			CompletedTime = int.Parse(tV.Substring(3));
 			CompletedStars[2] = (int.Parse(tV[0].ToString()) == 1);
 			CompletedStars[1] = (int.Parse(tV[1].ToString()) == 1);
 			CompletedStars[0] = (int.Parse(tV[2].ToString()) == 1);

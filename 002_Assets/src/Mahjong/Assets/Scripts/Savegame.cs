@@ -446,7 +446,7 @@ public class NorvitiaSave
 
     private bool HasKey(string key)
     {
-        return UnityEngine.PlayerPrefs.HasKey(key);
+        return Globals.savegame.GetSavegameItem(key, false) != null;
     }
 
     private bool HasKeyiCloud(string key)

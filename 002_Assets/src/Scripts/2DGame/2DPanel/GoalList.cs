@@ -53,7 +53,7 @@ public class GoalList : NorvitiaPanel
                curGoal.GetGoalProgress() < curGoal.GoalAppearValue)
                 continue;
 
-            Transform curItemTransform = poolMain.Spawn(PrefabGoalItem);
+            Transform curItemTransform = (curGoal.GoalItem != null) ? curGoal.GoalItem.transform : poolMain.Spawn(PrefabGoalItem);
             curItemTransform.parent = TransformListParent;
             curItemTransform.name = "Item-" + curCount.ToString().PadLeft(3, '0');
             curItemTransform.localPosition = new Vector3(0, y, 0);
@@ -85,6 +85,7 @@ public class GoalList : NorvitiaPanel
     {
         tk2dUIScrollableArea.ActiveSwipeList = null;
 
+        hasSetup = false; // a goal may have reached its appear value since
         Setup();
 
         if (SceneMain.Instance.TheBoardGroupList != null)

@@ -64,7 +64,7 @@ public class PopupMessageBehaviour : NorvitiaMonoBehaviour
                 LabelMessage.Commit();
 
                 SpriteIcon.SetSprite(item.Icon);
-                TransformIcon.localRotation = new Quaternion(0, 0, 0, 0);
+                TransformIcon.localRotation = Quaternion.identity;
 
                 this.rotateIcon = item.RotateIcon;
 

@@ -284,6 +284,10 @@ public class BoardList : NorvitiaPanel
 				current.BoardItem.SpriteStar.SetSprite(spriteName);
 				current.BoardItem.SpriteStar.gameObject.SetActive(true);
 			}
+			else
+			{
+				current.BoardItem.SpriteStar.gameObject.SetActive(false);
+			}
 		}
 		else
 		{

@@ -36,7 +36,7 @@ public class OnlineOptions
 		}
 		string[] theString = text.Replace("\n", string.Empty).Replace("\r", string.Empty).Split(';');
 		foreach (string item in theString) {
-			string[] splitted = item.Split('=');
+			string[] splitted = item.Split(new char[] { '=' }, 2);
 			if (splitted.GetUpperBound(0) >= 1) {
 				RetrieveValue(splitted[0].Trim(), splitted[1].Trim());
 			}
