@@ -23,7 +23,6 @@ public class Keytk2dUITextInput : tk2dUITextInput
 					{
 						text = text.Substring(0, maxCharacterLength);
 					}
-					FormatTextForDisplay(text);
 				}
 				else if (isName) 
 				{
@@ -31,12 +30,8 @@ public class Keytk2dUITextInput : tk2dUITextInput
 					{
 						text = text.Substring(0, maxCharacterLength);
 					}
-					FormatTextForDisplay(text);
 				}
-				else
-				{
-					FormatTextForDisplay(text);
-				}
+				FormatTextForDisplay(text);
 				if (isSelected)  
 				{
                     SetCursorPosition();
