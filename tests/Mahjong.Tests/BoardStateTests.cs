@@ -1,5 +1,5 @@
-// Board state through the host's scenes: undo, restart, dead ends, pan and zoom, save and resume and the daily board
-// (J9, J10, J12, J13, J23, J24), then the rules they rest on: the unsolvable check.
+// Board state through the host's scenes: undo, restart, dead ends, pan and zoom, save and resume and the daily board,
+// then the rules they rest on: the unsolvable check.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -112,7 +112,7 @@ public class BoardStateTests
     static string[] UndoNames() => B.UndoList.Select(u => u.TileA.name + "+" + u.TileB.name).ToArray();
 
     [Fact]
-    public void J9TapOnAMatchInTheUndoListReturnsItAndEveryLaterMatch()
+    public void TapOnAMatchInTheUndoListReturnsItAndEveryLaterMatch()
     {
         OpenBoard(1);
         MatchPairs(3);
@@ -133,7 +133,7 @@ public class BoardStateTests
     }
 
     [Fact]
-    public void J10RestartAsksThenReturnsTheBoardToItsStart()
+    public void RestartAsksThenReturnsTheBoardToItsStart()
     {
         OpenBoard(1);
         int[] types = B.BoardList.Select(t => t.TileType).ToArray();
@@ -171,7 +171,7 @@ public class BoardStateTests
     }
 
     [Fact]
-    public void J12ADeadEndShowsTheNoMoreMatchesPanelAndThePuzzleMenu()
+    public void ADeadEndShowsTheNoMoreMatchesPanelAndThePuzzleMenu()
     {
         OpenBoard(5);
         // Every tile its own type but one free pair: once that pair is matched, no free tile has a partner.
@@ -195,7 +195,7 @@ public class BoardStateTests
     }
 
     [Fact]
-    public void J13DragAndPinchMoveAndZoomTheBoardWithinItsBounds()
+    public void DragAndPinchMoveAndZoomTheBoardWithinItsBounds()
     {
         OpenBoard(1);
         Transform board = B.transform;
@@ -218,7 +218,7 @@ public class BoardStateTests
     }
 
     [Fact]
-    public void J23TheBoardAutosavesEvery40TilesSavesOnPauseAndQuitAndComesBack()
+    public void TheBoardAutosavesEvery40TilesSavesOnPauseAndQuitAndComesBack()
     {
         OpenBoard(50);
         MatchPairs(21);
@@ -246,7 +246,7 @@ public class BoardStateTests
     }
 
     [Fact]
-    public void J24TheDailyItemOpensTodaysBoardThatCountsForTheDailyGoalsUntilANewDay()
+    public void TheDailyItemOpensTodaysBoardThatCountsForTheDailyGoalsUntilANewDay()
     {
         LaterLaunch();
         BoardGroupList groups = Main.TheBoardGroupList;

@@ -1,5 +1,5 @@
-// Issue 7 through the host: credits and its codes (J21) against the server stand-in, message boxes (J30), the back and
-// menu keys (J31), the cloud-sync popup (J34); then the rules they rest on. No test makes a valid number code.
+// Through the host: credits and its codes against the server stand-in, message boxes, the back and menu keys, the
+// cloud-sync popup; then the rules they rest on. No test makes a valid number code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,7 +103,7 @@ public class CreditsKeysTests : IDisposable
     // ---- the jobs ----
 
     [Fact]
-    public void J21_CreditsShowTextsAndVersion_AndSaveCodeRoundTripsThroughTheServer()
+    public void CreditsShowTextsAndVersion_AndSaveCodeRoundTripsThroughTheServer()
     {
         Start();
         string screen = Run("press OptionsBehaviour.ButtonCredits", "show");
@@ -129,7 +129,7 @@ public class CreditsKeysTests : IDisposable
     }
 
     [Fact]
-    public void J30_MessageBoxesAnswerTheirCallers()
+    public void MessageBoxesAnswerTheirCallers()
     {
         Launch();
         // OK: the credits' box, whose OK opens the code keyboard.
@@ -164,7 +164,7 @@ public class CreditsKeysTests : IDisposable
     }
 
     [Fact]
-    public void J31_EscapeClosesInOrder_TwiceOnTheBoardQuits_MenuTogglesThePuzzleMenu()
+    public void EscapeClosesInOrder_TwiceOnTheBoardQuits_MenuTogglesThePuzzleMenu()
     {
         Launch();
         Run("press SceneMain.ButtonBoards", "click Item-001", "press OptionsBehaviour.ButtonResetBoards");
@@ -193,7 +193,7 @@ public class CreditsKeysTests : IDisposable
     }
 
     [Fact]
-    public void J34_CloudSync_FirstSilent_ThenPopups_AtMostFour()
+    public void CloudSync_FirstSilent_ThenPopups_AtMostFour()
     {
         Start();
         Func<int> popups = () => Main.ThePopupMessageBehaviour.ListQueuedMessages.Count(m => m.Message == Globals.textManager.GetText("CLOUD SYNCED"));

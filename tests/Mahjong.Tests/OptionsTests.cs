@@ -1,5 +1,5 @@
-// Issue 5 through the host: options, language, tilesets and backgrounds from the server stand-in, reset, goals, help,
-// notifications, music and resize (J14-J19, J22, J25, J32, J33), then the rules they rest on.
+// Through the host: options, language, tilesets and backgrounds from the server stand-in, reset, goals, help,
+// notifications, music and resize, then the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,7 +104,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J14OptionsShowValuesVolumesApplyAtOnceCheckboxesAppliedAndSavedOnClose()
+    public void OptionsShowValuesVolumesApplyAtOnceCheckboxesAppliedAndSavedOnClose()
     {
         Start();
         Run("press GameMenuBehaviour.ButtonOptions");
@@ -131,7 +131,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J15LanguageAsksOnceMovesOnReloadsEveryTextAndIsKept()
+    public void LanguageAsksOnceMovesOnReloadsEveryTextAndIsKept()
     {
         Start();
         string english = Text("tutorial touch");
@@ -157,7 +157,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J16TilesetDownloadsOnceIsCachedAndApplied()
+    public void TilesetDownloadsOnceIsCachedAndApplied()
     {
         Start();
         Run("press GameMenuBehaviour.ButtonOptions", "click flags");
@@ -183,7 +183,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J17BackgroundDownloadsOnWifiAsksOnMobileDataIsCachedAndApplied()
+    public void BackgroundDownloadsOnWifiAsksOnMobileDataIsCachedAndApplied()
     {
         Start();
         Run("press GameMenuBehaviour.ButtonOptions", "click ScBackground-03");
@@ -204,7 +204,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J18ResetBoardsClearsEveryBoardsProgressAndSavesIt()
+    public void ResetBoardsClearsEveryBoardsProgressAndSavesIt()
     {
         LaterLaunch();
         PlayBoard();
@@ -217,7 +217,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J19GoalsListProgressAndRewardsAndAReachedGoalPopsAndAddsItsStars()
+    public void GoalsListProgressAndRewardsAndAReachedGoalPopsAndAddsItsStars()
     {
         LaterLaunch();
         Run("press GameMenuBehaviour.ButtonGoals");
@@ -246,7 +246,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J22HelpTextAndShareButtonsOpenTheirAddressesOrSayOffline()
+    public void HelpTextAndShareButtonsOpenTheirAddressesOrSayOffline()
     {
         Start();
         Run("press GameMenuBehaviour.ButtonOptions", "press OptionsBehaviour.ButtonHelp");
@@ -264,7 +264,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J25WeeklyNotificationsAtStartAllCancelledWhenTurnedOff()
+    public void WeeklyNotificationsAtStartAllCancelledWhenTurnedOff()
     {
         Start();
         string weekly = Text("notification weekly").Replace("#", Globals.GAMENAME);
@@ -281,7 +281,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J32SongsFollowEachOtherAtMusicVolumeAndSoundsPlayAtSoundVolume()
+    public void SongsFollowEachOtherAtMusicVolumeAndSoundsPlayAtSoundVolume()
     {
         LaterLaunch();
         AudioSource music = Main.TheMusicPlayer.TheAudioSource;
@@ -310,7 +310,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void J33ResizeRedoesTheLayoutAndOnlyAPcBuildHasTheFullscreenCheckbox()
+    public void ResizeRedoesTheLayoutAndOnlyAPcBuildHasTheFullscreenCheckbox()
     {
         LaterLaunch();
         Run("press GameMenuBehaviour.ButtonOptions", "press GameMenuBehaviour.ButtonOptions");

@@ -1,5 +1,5 @@
 // Platform services through the host's scenes: the upgrade panel and the store, the Norvitia feed and its house ads,
-// the ad networks, the rate prompt and analytics (J20, J26-J29, J35), with the server stand-in on a free loopback port.
+// the ad networks, the rate prompt and analytics, with the server stand-in on a free loopback port.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,7 +76,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J20UpgradePanelShowsDefaultPricesAndTheUnpaidStoreUnlocksNothing()
+    public void UpgradePanelShowsDefaultPricesAndTheUnpaidStoreUnlocksNothing()
     {
         GameHost.Start();
         Run("press GameMenuBehaviour.ButtonUpgrade");
@@ -112,7 +112,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J26FeedOptionsAreReadAndSavedHouseAdsHandedOnImagesCachedAndCodeOnlineShowsItsMessage()
+    public void FeedOptionsAreReadAndSavedHouseAdsHandedOnImagesCachedAndCodeOnlineShowsItsMessage()
     {
         GameHost.Start();
         Assert.Equal(1, OnlineOptions.showrating);
@@ -138,7 +138,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J27HouseBannerOpensItsAddressAndTheInterstitialIsAnsweredOnce()
+    public void HouseBannerOpensItsAddressAndTheInterstitialIsAnsweredOnce()
     {
         GameHost.Start();
         NorvitiaAdInterstitial interstitial = Main.TheNorvitiaAdInterstitial;
@@ -168,7 +168,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J28BannerOnMainAndFinishedPanelsInterstitialsAtStartAndEveryFewBoardsAsTheOnlineOptionsSay()
+    public void BannerOnMainAndFinishedPanelsInterstitialsAtStartAndEveryFewBoardsAsTheOnlineOptionsSay()
     {
         GameHost.Start();
         Run("press NorvitiaAdInterstitial.ButtonNo", "press SceneMain.ButtonBoards");
@@ -192,7 +192,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J29RatePromptAfterFinishedBoardsYesOpensTheStoreAndUnlocksTheRateBoards()
+    public void RatePromptAfterFinishedBoardsYesOpensTheStoreAndUnlocksTheRateBoards()
     {
         GameHost.Start();
         Run("press NorvitiaAdInterstitial.ButtonNo");
@@ -215,7 +215,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J35AnalyticsEventsAreLoggedWithTheirParameters()
+    public void AnalyticsEventsAreLoggedWithTheirParameters()
     {
         GameHost.Start(true);
         Assert.Equal(1, Count("FlurryAnalytics.logEvent NorvitiaPlatform {Parameter=GooglePlay}"));

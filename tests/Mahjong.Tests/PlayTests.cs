@@ -1,4 +1,4 @@
-// Issue 4, part A through the host: board groups and lists, playing a board, hint, shuffle, finishing; the rules they rest on.
+// Through the host: board groups and lists, playing a board, hint, shuffle, finishing; the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -132,7 +132,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J4BoardGroupsShowDailyGroupsAndUpsell()
+    public void BoardGroupsShowDailyGroupsAndUpsell()
     {
         Launch();
         string screen = Run("press SceneMain.ButtonBoards", "show");
@@ -145,7 +145,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J5BoardListShowsTimesStarsAndFilters()
+    public void BoardListShowsTimesStarsAndFilters()
     {
         Launch();
         OpenBoard(1);
@@ -174,7 +174,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J6PlayBoardSelectsMatchesMovesAndShakes()
+    public void PlayBoardSelectsMatchesMovesAndShakes()
     {
         Launch();
         Run("press GameMenuBehaviour.ButtonOptions", "click CheckboxTime", "click CheckboxMatchesLeft", "press GameMenuBehaviour.ButtonOptions");
@@ -221,7 +221,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J7HintMarksThePairThatFreesMostTiles()
+    public void HintMarksThePairThatFreesMostTiles()
     {
         Launch();
         OpenBoard(50);
@@ -240,7 +240,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J8ShuffleRedealsRemainingTilesAndClearsUndoList()
+    public void ShuffleRedealsRemainingTilesAndClearsUndoList()
     {
         Launch();
         OpenBoard(2);
@@ -264,7 +264,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J11FinishingGivesStarsSavesAndNextOpensTheNextBoard()
+    public void FinishingGivesStarsSavesAndNextOpensTheNextBoard()
     {
         Launch();
         int stars = Globals.options.StarsCount;

@@ -1,4 +1,4 @@
-// J1 first launch, J2 later launch, J3 tutorial, through the host.
+// First launch, later launch and the tutorial, through the host.
 using System.IO;
 using System.Linq;
 using Prime31;
