@@ -255,7 +255,7 @@ public class Board : NorvitiaMonoBehaviour
                 SelectedTile.SetState(Tile.TILE_STATE.OPEN);
                 SelectedTile = null;
             }
-            if ((object)this.BoardList != null)
+            if (this.BoardList != null)
             {
                 StringBuilder tileData = new StringBuilder();
                 for (int i = 0; i < this.BoardList.Count; i++)
@@ -272,7 +272,7 @@ public class Board : NorvitiaMonoBehaviour
                 }
                 Globals.savegame.save.SetString("s.s.tiles", tileData.ToString(), false);
             }
-            if ((object)UndoList != null)
+            if (UndoList != null)
             {
                 StringBuilder undosData = new StringBuilder();
                 for (int i = 0; i < UndoList.Count; i++)
@@ -1225,7 +1225,7 @@ public class Board : NorvitiaMonoBehaviour
 
     public bool Shuffle(bool force = false)
     {
-        if ((object)this.BoardList == null || ((object)this.BoardList != null && this.BoardList.Count == 0))
+        if (this.BoardList == null || this.BoardList.Count == 0)
         {
             return false;
         }
@@ -1580,7 +1580,7 @@ public class Board : NorvitiaMonoBehaviour
 
     public void StartBoard(bool screenshot = false)
     {
-        if ((object)this.BoardList == null || this.BoardList.Count == 0)
+        if (this.BoardList == null || this.BoardList.Count == 0)
         {
             return;
         }

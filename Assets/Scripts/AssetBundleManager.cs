@@ -54,8 +54,7 @@ public class AssetBundleManager
 	
 	public static string GetLocalPathPrefix()
 	{
-		string path = "file://";
-		return path;
+		return "file://";
 	}
 	
 	public static string GetPath(bool isOnline)

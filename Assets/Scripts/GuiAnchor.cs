@@ -275,8 +275,8 @@ public class GuiAnchor : MonoBehaviour
 	{
 		if (tk2dCamera != null && trans != null)
 		{
-			float width = tk2dCamera.ScreenExtents.width * 1f;
-			float height = tk2dCamera.ScreenExtents.height * 1f;
+			float width = tk2dCamera.ScreenExtents.width;
+			float height = tk2dCamera.ScreenExtents.height;
 			
 			var boundsInWorldCoords = new Rect(-width / 2, height / 2, width, -height);
 
@@ -331,8 +331,7 @@ public class GuiAnchor : MonoBehaviour
 			appliedOffset = new Vector3(anchorOffsetUsePercentageX ? (int)(anchorOffset.x * width) : anchorOffset.x, anchorOffsetUsePercentageY ? (int)(anchorOffset.y * height) : anchorOffset.y, 0);
 			correctedPosition = newPosition + appliedOffset; 
 			
-			Vector3 currentTransformPosition = trans.localPosition;
-			if (currentTransformPosition != correctedPosition) 
+			if (trans.localPosition != correctedPosition) 
 			{
 				trans.localPosition = correctedPosition;
 			}

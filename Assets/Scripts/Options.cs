@@ -60,10 +60,9 @@ public class Options
         {
             if (ListStarsCount.Count == 0)
             {
-                int totalAdd = value;
-                ListStarsCount.Add(totalAdd / 2);
-                ListStarsCount.Add(totalAdd / 2);
-                if ((totalAdd % 2) != 0)
+                ListStarsCount.Add(value / 2);
+                ListStarsCount.Add(value / 2);
+                if ((value % 2) != 0)
                 {
                     ListStarsCount.Add(1);
                 }
@@ -71,8 +70,7 @@ public class Options
             else
             {
                 int starsCountBefore = StarsCount;
-                int newStarsCount = value;
-                ListStarsCount.Add(newStarsCount - starsCountBefore);
+                ListStarsCount.Add(value - starsCountBefore);
                 //Clean List To Max Entries
                 if (ListStarsCount.Count > 20)
                 {
@@ -159,7 +157,7 @@ public class Options
         LastDailyDay = Globals.savegame.save.GetInt("s.o.LastDailyDay", Globals.GetTodaysDateAsInt());
         ResetCache = Globals.savegame.save.GetInt("s.o.ResetCache", 0);
         ResetFullscreen = Globals.savegame.save.GetBool("s.o.ResetFullscreen", false);
-        UseGameSocial = Globals.savegame.save.GetBool("s.o.UseGameSocial", (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore) ? false : true);
+        UseGameSocial = Globals.savegame.save.GetBool("s.o.UseGameSocial", NorvitiaPlatform.platformType != NorvitiaPlatform.PlatformType.MacAppStore);
         SortBoards = Globals.savegame.save.GetString("s.o.SortBoards", string.Empty);
         LastUpdateCheck = Globals.savegame.save.GetInt("s.o.LastUpdateCheck", 56);
         KulKar = Globals.savegame.save.GetBool("s.o.KulKar", false, checkIcloud, true);

@@ -50,8 +50,7 @@ public class Savegame
 
     public void SaveItems(bool saveCloud)
     {
-		string theData = kEncryption.Encrypt(Json.encode(ListSaveItems), ENCRYPT_KEY);
-        UnityEngine.PlayerPrefs.SetString(SAVE_KEY, theData);
+        UnityEngine.PlayerPrefs.SetString(SAVE_KEY, kEncryption.Encrypt(Json.encode(ListSaveItems), ENCRYPT_KEY));
     }
 
     public void ParseJson(string theString, bool checkCloud)
@@ -60,8 +59,7 @@ public class Savegame
         {
             return;
         }
-        object stuff = Json.decode(theString);
-        List<object> listObjects = stuff as List<object>;
+        List<object> listObjects = Json.decode(theString) as List<object>;
         if (listObjects != null)
         {
             foreach (object stuff2 in listObjects)

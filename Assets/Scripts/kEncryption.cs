@@ -19,8 +19,7 @@ namespace Norvitia
 
                 value = new string(valueChars);
                 byte[] valueBytes = System.Text.Encoding.UTF8.GetBytes(value);
-                value = System.Convert.ToBase64String(valueBytes);
-                return value;
+                return System.Convert.ToBase64String(valueBytes);
             }
             catch (Exception ex) { 
                 throw ex; 

@@ -50,7 +50,7 @@ public class BoardGroupItem : NorvitiaMonoBehaviour
 	private void OnClick(tk2dUIItem theUIItem)
 	{
 		Vector3 amount = Globals.GetMousePosition() - downPosition;
-		float amountMultiplier = (float)SceneMain.Instance.CameraGame.pixelHeight / (float)SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
+		float amountMultiplier = (float)SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
 		if (Mathf.Abs(amount.x) < MOVE_LENGTH * amountMultiplier && Mathf.Abs(amount.y) < MOVE_LENGTH * amountMultiplier)
 		{
 			SceneMain.Instance.TheBoardList.SelectedGroup(this);

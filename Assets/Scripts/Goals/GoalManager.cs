@@ -224,15 +224,10 @@ public class GoalManager
                 }
                 else if (PreviousCompletedDailyExclusive != theBoard.BoardFile)
                 {
-                    bool Increase = false;
-
                     int curIndex = SceneMain.Instance.TheBoardGroupList.GetTodaysDailyBoard(-1);
                     string curBoardFile = "daily/daily-" + (curIndex + 1).ToString().PadLeft(3, '0');
 
                     if (PreviousCompletedDailyExclusive == curBoardFile)
-                        Increase = true;
-
-                    if (Increase)
                     {
                         PreviousCompletedDailyExclusive = theBoard.BoardFile;
                         NumCompletedDailyExclusivesInRow++;

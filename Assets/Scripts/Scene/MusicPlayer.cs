@@ -75,7 +75,7 @@ public class MusicPlayer : MonoBehaviour
 	
 	void PlaySong(AudioClip theClip)
 	{
-		isLooping = Songs.GetUpperBound(0)==0 ? true : false;
+		isLooping = Songs.GetUpperBound(0)==0;
 		
 		TheAudioSource.loop = isLooping;
 		TheAudioSource.clip = theClip;
@@ -93,7 +93,7 @@ public class MusicPlayer : MonoBehaviour
 	public void StartFadeOut(float theTime)
 	{
 		FadeOut = new kTimer();
-		FadeOut.Start(new float[] { theTime });
+		FadeOut.Start(theTime);
 		StartCoroutine(FadeOutUpdate());
 	}
 	

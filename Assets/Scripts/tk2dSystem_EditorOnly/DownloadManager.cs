@@ -115,8 +115,7 @@ public class DownloadManager : MonoBehaviour
                     currentItem.onDownloadUpdate(1f);
                 }
 
-                Texture2D texture = null;
-                texture = currentItem.wwwDownload.textureNonReadable;
+                Texture2D texture = currentItem.wwwDownload.textureNonReadable;
 
                 if (!CheckTexture(texture, ref currentItem))
                 {

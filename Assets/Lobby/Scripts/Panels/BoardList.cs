@@ -154,7 +154,7 @@ public class BoardList : NorvitiaPanel
 		
 		ScrollableArea.UpdateScrollbarPosition();
 		
-		Scrollbar.WITHOUT_SCROLLBAR_FIXED_SCROLL_WHEEL_PERCENT = 25f / (float)ScrollableArea.ContentLength;
+		Scrollbar.WITHOUT_SCROLLBAR_FIXED_SCROLL_WHEEL_PERCENT = 25f / ScrollableArea.ContentLength;
 		
 		MarkSelectedBoard();
 	}
@@ -321,7 +321,7 @@ public class BoardList : NorvitiaPanel
 	{
 		int index = SceneMain.Instance.TheBoardGroupList.FindBoardData(file);
 		if (index != -1)
-			CurrentBoardData = (BoardData)SceneMain.Instance.TheBoardGroupList.ListAllBoardDataItems[index];
+			CurrentBoardData = SceneMain.Instance.TheBoardGroupList.ListAllBoardDataItems[index];
 	}
 	
 	public void SelectNextBoard()
