@@ -49,7 +49,7 @@ public class Board : NorvitiaMonoBehaviour
     public Transform PrefabTile;
     public Transform PrefabParticleMatch;
 
-    public Tile[,,] BoardTiles = new Tile[9, 16, 36];
+    public Tile[,,] BoardTiles = new Tile[NUM_LAYERS, NUM_ROWS, NUM_COLUMNS];
     public List<Tile> BoardList = new List<Tile>();
     public List<Tile> MatchableList = new List<Tile>();
     public List<Tile> SpawnedList = new List<Tile>();
@@ -162,7 +162,7 @@ public class Board : NorvitiaMonoBehaviour
                 NumHintsUsed = Globals.savegame.save.GetInt("s.s.numhintsused", 0, false, true, false);
                 OriginalBoardScale = Globals.savegame.save.GetFloat("s.s.boardscale", OriginalBoardScale, false, false);
                 OriginalBackgroundScale = Globals.savegame.save.GetFloat("s.s.backgroundscale", OriginalBackgroundScale, false, false);
-                int boardListType = Globals.savegame.save.GetInt("s.s.boardlist", 1, false, false, false);
+                int boardListType = Globals.savegame.save.GetInt("s.s.boardlist", (int)LIST_TYPE.ALL, false, false, false);
                 SceneMain.Instance.TheBoardList.ListType = (LIST_TYPE)boardListType;
                 SceneMain.Instance.TheBoardList.ShowList(SceneMain.Instance.TheBoardList.ListType);
                 SceneMain.Instance.TheBoardList.SetCurrentBoard(boardFile);
@@ -424,7 +424,7 @@ public class Board : NorvitiaMonoBehaviour
     {
         try {
             RaycastHit hit;
-            if (Physics.Raycast(position, Vector3.forward, out hit, Mathf.Infinity, 256))
+            if (Physics.Raycast(position, Vector3.forward, out hit, Mathf.Infinity, 1 << Globals.UNITY_LAYER_GUI))
             {
                 if (hit.collider != null && hit.collider.name != SceneMain.Instance.GoButtonMenu.name && hit.collider.name != SceneMain.Instance.GoButtonPuzzleMenu.name)
                 {
@@ -481,7 +481,7 @@ public class Board : NorvitiaMonoBehaviour
                     RaycastHit aRay = hitList[i];
                     if (aRay.collider != null)
                     {
-                        if (aRay.collider.tag == "Tile")
+                        if (aRay.collider.tag == Globals.UNITY_TAG_TILE)
                         {
                             Tile isTile = aRay.collider.gameObject.GetComponent<Tile>();
                             if (isTile != null && isTile.MatchAnimation == null)

@@ -149,7 +149,7 @@ public class UpgradeBehaviour : NorvitiaPanel
 		LabelPack2Description.maxChars = LabelPack2Description.text.Length;
 		LabelPack2Description.Commit();
 
-		LabelPack3Description.text = Globals.textManager.GetText("PACK CONTENTS").Replace("#", "200");
+		LabelPack3Description.text = Globals.textManager.GetText("PACK CONTENTS").Replace("#", SceneMain.Instance.TheBoardGroupList.GetBoardPack3Num().ToString());
 		LabelPack3Description.maxChars = LabelPack3Description.text.Length;
 		LabelPack3Description.Commit();
 

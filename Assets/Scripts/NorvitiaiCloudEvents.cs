@@ -6,7 +6,7 @@ public class NorvitiaiCloudEvents : MonoBehaviour
 {
 	void keyValueStoreDidChangeEvent(List<object> keys)
 	{	
-		if (SceneManager.GetActiveScene().name == "SceneMain" && SceneMain.Instance != null)
+		if (SceneManager.GetActiveScene().name == Globals.SCENE_MAIN && SceneMain.Instance != null)
 		{
 			if (Globals.options != null && Globals.options.FirstCloudSync)
 			{

@@ -131,8 +131,8 @@ public class Options
         SoundVolume = Globals.savegame.save.GetFloat("s.o.SoundVolume", DefaultSoundVolume);
         DarkenLockedTiles = Globals.savegame.save.GetBool("s.o.DarkenLockedTiles", true, checkIcloud, true);
         ShowTime = Globals.savegame.save.GetBool("s.o.ShowTime", false, checkIcloud, true);
-        Background = Globals.savegame.save.GetString("s.o.Background", "ScBackground-01", checkIcloud, true);
-        Tileset = Globals.savegame.save.GetString("s.o.Tileset", "classic1", checkIcloud, true);
+        Background = Globals.savegame.save.GetString("s.o.Background", Globals.OPTION_DEFAULT_BACKGROUND, checkIcloud, true);
+        Tileset = Globals.savegame.save.GetString("s.o.Tileset", Globals.OPTION_DEFAULT_TILESET, checkIcloud, true);
         RateAskCount = Globals.savegame.save.GetInt("s.o.RateAskCount", 0, checkIcloud);
         RateShow = Globals.savegame.save.GetBool("s.o.RateShow", true, checkIcloud, false);
         StarsCount = Globals.savegame.save.GetInt("s.o.StarsCount", 0, checkIcloud);
@@ -168,21 +168,21 @@ public class Options
         {
 			Tileset = "classic1";
         }
-        if (ResetCache < 5)
+        if (ResetCache < ResetCacheDefault)
         {
             Globals.Log("Reset Cache: " + Caching.CleanCache());
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                Tileset = "classic1";
+                Tileset = Globals.OPTION_DEFAULT_TILESET;
             }
-            ResetCache = 5;
+            ResetCache = ResetCacheDefault;
         }
 
         if (!checkIcloud && SceneMain.Instance != null)
         {
             bool badTileSet = false;
 			if (string.IsNullOrEmpty (Tileset)) {
-				Tileset = "classic1";
+				Tileset = Globals.OPTION_DEFAULT_TILESET;
 			}
             try
             {
@@ -195,14 +195,14 @@ public class Options
             catch (System.Exception exception)
             {
                 NorvitiaExceptionHandler.Instance.CrashLog("Error Tileset 1 '" + Tileset + "': " + exception.Message, exception.StackTrace, string.Empty);
-                Tileset = "classic1";
+                Tileset = Globals.OPTION_DEFAULT_TILESET;
                 badTileSet = true;
             }
             try
             {
 				if (badTileSet || SceneMain.Instance.TheOptionsBehaviour.IsDownloadingTileset)
                 {
-                    SceneMain.Instance.LoadTileset("classic1");
+                    SceneMain.Instance.LoadTileset(Globals.OPTION_DEFAULT_TILESET);
                 }
             }
             catch (System.Exception exception)

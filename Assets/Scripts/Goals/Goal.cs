@@ -58,7 +58,7 @@ public class Goal
             return;
         }
 
-        if (SceneManager.GetActiveScene().name == "SceneMain" && SceneMain.Instance != null)
+        if (SceneManager.GetActiveScene().name == Globals.SCENE_MAIN && SceneMain.Instance != null)
         {            
             SceneMain.Instance.ThePopupMessageBehaviour.Show(Globals.textManager.GetText("goal completed", string.Empty) + "\n" + GetDescription(), "star-list-on", false, false, this);
             KxGameSocial.Instance.ReportAchievement(this, 100);

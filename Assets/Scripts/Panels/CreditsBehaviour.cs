@@ -17,7 +17,7 @@ public class CreditsBehaviour : NorvitiaPanel
 
 	public override void OnShow()
 	{
-		LabelCreditsVersion.text = Globals.GAMENAME + (Globals.Is4x ? " HD" : string.Empty) + " v2.2.2";
+		LabelCreditsVersion.text = Globals.GAMENAME + (Globals.Is4x ? " HD" : string.Empty) + " v" + Globals.VERSION;
 		LabelCreditsVersion.maxChars = LabelCreditsVersion.text.Length;
 		LabelCreditsVersion.Commit();
 
@@ -295,7 +295,7 @@ public class CreditsBehaviour : NorvitiaPanel
 
 		form.AddField("Code", code.ToLower().Replace("load", string.Empty).Replace("save", string.Empty));
 		form.AddField("Game", Globals.GAMENAME);
-		form.AddField("Info", "Device: " + SystemInfo.deviceModel + ", " + SystemInfo.operatingSystem + ". Version: 2.2.2 - " + 56);
+		form.AddField("Info", "Device: " + SystemInfo.deviceModel + ", " + SystemInfo.operatingSystem + ". Version: " + Globals.VERSION + " - " + Globals.VERSIONCODE);
 
 		WWW www = new WWW(Globals.GetHttpsUrl("https://www.savegames.example/uploadsave.php"), form);
 

@@ -34,7 +34,7 @@ public class SceneLoad : MonoBehaviour
             return;
         }
 
-        if (SceneManager.GetActiveScene().name == "SceneMain")
+        if (SceneManager.GetActiveScene().name == Globals.SCENE_MAIN)
         {
             dontStart = true;
             return;
@@ -44,13 +44,13 @@ public class SceneLoad : MonoBehaviour
 
         Screen.fullScreen = false;
 
-        string right = "2x";
+        string right = Globals.TK2DSYSTEM_2X;
 
         try
         {
             if (CameraGame.pixelHeight >= 1080 && SystemInfo.maxTextureSize >= 4096)
             {
-                right = "4x";
+                right = Globals.TK2DSYSTEM_4X;
                 Globals.Is4x = true;
             }
         }
@@ -102,7 +102,7 @@ public class SceneLoad : MonoBehaviour
     {
         if (!dontStart)
         {
-            SceneManager.LoadSceneAsync("SceneMain");
+            SceneManager.LoadSceneAsync(Globals.SCENE_MAIN);
         }
     }
 

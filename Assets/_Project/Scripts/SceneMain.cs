@@ -91,7 +91,7 @@ public class SceneMain : MonoBehaviour
 	public static Vector3 POSITION_BOTTOM_PANEL_HIDE = new Vector3(0, 0, 0);
 	public static Vector3 POSITION_BOTTOM_SMALL_PANEL_HIDE = new Vector3(0, 0, 0);
 	public static Vector3 POSITION_TOP_SMALL_PANEL_HIDE = new Vector3(0, 0, 0);
-	public static Vector3 POSITION_COMPLETELY_HIDDEN = new Vector3(0, 5000, 0);
+	public static Vector3 POSITION_COMPLETELY_HIDDEN = new Vector3(0, NorvitiaPanel.HIDDEN_Y, 0);
 	public static Vector3 POSITION_HINT_HIDDEN = new Vector3(0, 0, 0);
 
 	public Tutorial TheTutorial;
@@ -327,7 +327,7 @@ public class SceneMain : MonoBehaviour
 		if(currentBackground != null) {
 			currentBackground.Init();
 			if(currentBackground.IsDownloadable && !currentBackground.IsFileCached()) {
-				LoadBackground("ScBackground-01");
+				LoadBackground(Globals.OPTION_DEFAULT_BACKGROUND);
 				if(Application.internetReachability != NetworkReachability.NotReachable) {
 					LoadBackground(Globals.options.Background);
 				}
@@ -337,7 +337,7 @@ public class SceneMain : MonoBehaviour
 			}
 		}
 		else {
-			LoadBackground("ScBackground-01");
+			LoadBackground(Globals.OPTION_DEFAULT_BACKGROUND);
 		}
 	}
 	#endregion
@@ -489,7 +489,7 @@ public class SceneMain : MonoBehaviour
 
 	public void SetTileset(string tileset) {
         bool isPc = Globals.IsPcBuild();
-        bool is4x = tk2dSystem.CurrentPlatform == "4x";
+        bool is4x = tk2dSystem.CurrentPlatform == Globals.TK2DSYSTEM_4X;
 		TheTileset = new Tileset();
 		TheTileset.ID = tileset.ToLower();
 		switch(TheTileset.ID) {

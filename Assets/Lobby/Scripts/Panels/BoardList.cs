@@ -222,7 +222,7 @@ public class BoardList : NorvitiaPanel
 		}
 		
 		//upsell
-		if (current.BoardFile == "upsell")
+		if (current.BoardFile == BoardGroupList.BOARD_UPSELL)
 		{
 			current.BoardItem.SpriteBackground.color = ITEM_PROMO;
 			current.BoardItem.SpriteBackground.gameObject.SetActive(true);
@@ -373,12 +373,12 @@ public class BoardList : NorvitiaPanel
 		if (SceneMain.Instance.TheTileset == null)
 		{
 			SceneMain.Instance.TheOptionsBehaviour.CurrentTilesetItem = null;
-			Globals.options.Tileset = "classic1";
+			Globals.options.Tileset = Globals.OPTION_DEFAULT_TILESET;
 			SceneMain.Instance.LoadTileset(Globals.options.Tileset);
 			return;
 		}
 		
-		if (boardData.BoardFile == "upsell")
+		if (boardData.BoardFile == BoardGroupList.BOARD_UPSELL)
 		{
 			SceneMain.Instance.TheGameMenuBehaviour.ButtonUpgrade();
 		}
