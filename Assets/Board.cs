@@ -483,45 +483,45 @@ public class Board : NorvitiaMonoBehaviour
                     {
                         if (aRay.collider.tag == Globals.UNITY_TAG_TILE)
                         {
-                            Tile isTile = aRay.collider.gameObject.GetComponent<Tile>();
-                            if (isTile != null && isTile.MatchAnimation == null)
+                            Tile tile = aRay.collider.gameObject.GetComponent<Tile>();
+                            if (tile != null && tile.MatchAnimation == null)
                             {
                                 hitTile = true;
-                                if (isTile.State == Tile.TILE_STATE.LOCKED)
+                                if (tile.State == Tile.TILE_STATE.LOCKED)
                                 {
                                     if (theTileLocked == null)
                                     {
-                                        theTileLocked = isTile;
+                                        theTileLocked = tile;
                                     }
                                     hitTileLocked = true;
                                 }
                                 else
                                 {
                                     hitTileOpen = true;
-                                    if (isTile.State == Tile.TILE_STATE.MATCHED)
+                                    if (tile.State == Tile.TILE_STATE.MATCHED)
                                     {
                                         if (SceneMain.Instance.ThePuzzleMenuBehaviour.PanelState == NorvitiaPanel.PANEL_STATE.SHOWING)
                                         {
                                             StopAllTileMatchAnimations();
-                                            UndoTo(isTile.UndoMatch);
+                                            UndoTo(tile.UndoMatch);
                                         }
                                         break;
                                     }
                                     
                                     if (SelectedTile == null)
                                     {
-                                        SelectedTile = isTile;
+                                        SelectedTile = tile;
                                         SelectedTile.SetState(Tile.TILE_STATE.SELECTED);
                                         PlayTileHitSound();
                                         break;
                                     }
                                     else
                                     {
-                                        if (SelectedTile != isTile)
+                                        if (SelectedTile != tile)
                                         {
-                                            if (SelectedTile.TileType == isTile.TileType)
+                                            if (SelectedTile.TileType == tile.TileType)
                                             {
-                                                CreateMatch(SelectedTile, isTile);
+                                                CreateMatch(SelectedTile, tile);
                                                 SelectedTile = null;
                                                 UpdateBoard();
                                                 AutoSaveBoard();
@@ -532,7 +532,7 @@ public class Board : NorvitiaMonoBehaviour
                                             {
                                                 if (theTileOpen == null)
                                                 {
-                                                    theTileOpen = isTile;
+                                                    theTileOpen = tile;
                                                 }
                                             }
                                         }
@@ -1375,17 +1375,17 @@ public class Board : NorvitiaMonoBehaviour
         for (int i = 0; i < listMatches.Count; i++)
         {
             Tile[] curMatch = listMatches[i];
-            int unlocked2 = 0;
+            int curUnlocked = 0;
             if (match == null)
             {
                 match = curMatch;
                 unlocked = CalculateHowManyTilesWillBeUnlocked(match);
             }
-            unlocked2 = CalculateHowManyTilesWillBeUnlocked(curMatch);
-            if (unlocked2 > unlocked)
+            curUnlocked = CalculateHowManyTilesWillBeUnlocked(curMatch);
+            if (curUnlocked > unlocked)
             {
                 match = curMatch;
-                unlocked = unlocked2;
+                unlocked = curUnlocked;
             }
         }
         if (match != null)
@@ -1522,11 +1522,11 @@ public class Board : NorvitiaMonoBehaviour
                     }
                     yield break;
                 }
-                int temp = kTools.Random(0, tilesUsed.Length - 1);
-                if (tilesUsed[temp] == false)
+                int slot = kTools.Random(0, tilesUsed.Length - 1);
+                if (tilesUsed[slot] == false)
                 {
-                    tilesUsed[temp] = true;
-                    tileType = (temp % SceneMain.Instance.TheTileset.NumTiles) + 1;
+                    tilesUsed[slot] = true;
+                    tileType = (slot % SceneMain.Instance.TheTileset.NumTiles) + 1;
                 }
             }
 
@@ -1625,23 +1625,23 @@ public class Board : NorvitiaMonoBehaviour
 
         float screenHeight = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
         float offsetHeight = 0;
-        float originalWidth = SceneMain.Instance.tk2dCameraGame.ScreenExtents.width / (BoardSize.width + (SceneMain.Instance.TheTileset.TileWidth * 2.0f)) - 0.02f;
-        float originalHeight = screenHeight / (BoardSize.height + (SceneMain.Instance.TheTileset.TileHeight * 2.0f)) - 0.02f;
+        float widthScale = SceneMain.Instance.tk2dCameraGame.ScreenExtents.width / (BoardSize.width + (SceneMain.Instance.TheTileset.TileWidth * 2.0f)) - 0.02f;
+        float heightScale = screenHeight / (BoardSize.height + (SceneMain.Instance.TheTileset.TileHeight * 2.0f)) - 0.02f;
         float newScale = 1.0f;
         float maxBoardScaler = 1f;
         if (Globals.Is4x)
         {
             maxBoardScaler = SceneMain.Instance.TheBoardList.BoardScale;
         }
-        if (originalHeight > maxBoardScaler)
+        if (heightScale > maxBoardScaler)
         {
-            originalHeight = maxBoardScaler;
+            heightScale = maxBoardScaler;
         }
-        if (originalWidth > maxBoardScaler)
+        if (widthScale > maxBoardScaler)
         {
-            originalWidth = maxBoardScaler;
+            widthScale = maxBoardScaler;
         }
-        newScale = originalWidth < originalHeight ? originalWidth : originalHeight;
+        newScale = widthScale < heightScale ? widthScale : heightScale;
         trans.localScale = new Vector3(newScale, newScale, newScale);
         TransformTiles.localPosition = new Vector3((int)(-((BoardSize.width + BoardSize.x * 2.0f) / 2.0f)), (int)((BoardSize.height / 2.0f) - (BoardSize.height + BoardSize.y) + (offsetHeight * newScale)), 0.0f);
         trans.localPosition = Vector3.zero;

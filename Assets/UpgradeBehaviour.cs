@@ -165,8 +165,8 @@ public class UpgradeBehaviour : NorvitiaPanel
 		}
 		else
 		{
-			int numBoardGroups = SceneMain.Instance.TheBoardGroupList.GetBoardPack1Num() + SceneMain.Instance.TheBoardGroupList.GetBoardPack2Num() + SceneMain.Instance.TheBoardGroupList.GetBoardPack3Num();
-			LabelNorvitiaMessage.text = Globals.textManager.GetText("UPGRADE MESSAGE NO ADS NO BACKGROUNDS").Replace("#", "$4.95").Replace("<NUM>", numBoardGroups.ToString());
+			int numPackBoards = SceneMain.Instance.TheBoardGroupList.GetBoardPack1Num() + SceneMain.Instance.TheBoardGroupList.GetBoardPack2Num() + SceneMain.Instance.TheBoardGroupList.GetBoardPack3Num();
+			LabelNorvitiaMessage.text = Globals.textManager.GetText("UPGRADE MESSAGE NO ADS NO BACKGROUNDS").Replace("#", "$4.95").Replace("<NUM>", numPackBoards.ToString());
 			LabelNorvitiaMessage.maxChars = LabelNorvitiaMessage.text.Length;
 			LabelNorvitiaMessage.Commit();
 		}

@@ -21,8 +21,8 @@ public class FinishedBehaviour : MonoBehaviour
         TextTime.Commit();
         TextTimeShadow.text = TextTime.text;
         TextTimeShadow.Commit();
-        int added = SceneMain.Instance.TheBoard.StarTime;
-        LabelTime.text = Globals.textManager.GetText( "no hint", string.Empty ) + "\n" + string.Format( "{0:00}:{1:00}", added / 60, added % 60 );
+        int starTime = SceneMain.Instance.TheBoard.StarTime;
+        LabelTime.text = Globals.textManager.GetText( "no hint", string.Empty ) + "\n" + string.Format( "{0:00}:{1:00}", starTime / 60, starTime % 60 );
         LabelTime.maxChars = LabelTime.text.Length;        LabelTime.Commit();LabelLastStar.text = Globals.textManager.GetText( "no hint", string.Empty ) + "\n" + Globals.textManager.GetText( "shuffle", string.Empty );
         LabelLastStar.maxChars = LabelLastStar.text.Length;
         LabelLastStar.Commit();

@@ -407,11 +407,11 @@ public static class Globals
 		
 		try {
 			var dict = Norvitia.MiniJSON.jsonDecode(json) as Dictionary<string, object>;
-			string v = dict.getString(rootField);
-			if (!string.IsNullOrEmpty(v))
+			string innerJson = dict.getString(rootField);
+			if (!string.IsNullOrEmpty(innerJson))
 			{
-				var dict2 = Norvitia.MiniJSON.jsonDecode(v) as Dictionary<string, object>;
-				return dict2.getString(field);
+				var innerDict = Norvitia.MiniJSON.jsonDecode(innerJson) as Dictionary<string, object>;
+				return innerDict.getString(field);
 			}
 		} catch (System.Exception) {}
 		

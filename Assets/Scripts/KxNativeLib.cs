@@ -14,8 +14,8 @@ public class KxNativeLib
 			{
 				AndroidJavaClass unityActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 				AndroidJavaObject currentActivity = unityActivity.GetStatic<AndroidJavaObject>("currentActivity");
-				AndroidJavaClass up = new AndroidJavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient");
-				AndroidJavaObject adInfo = up.CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", currentActivity);
+				AndroidJavaClass advertisingIdClient = new AndroidJavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient");
+				AndroidJavaObject adInfo = advertisingIdClient.CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", currentActivity);
 				gpsAdId = adInfo.Call<string>("getId").ToString();
 			}
 			catch (Exception)
@@ -28,9 +28,9 @@ public class KxNativeLib
 					AndroidJavaClass unityActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 					AndroidJavaObject currentActivity = unityActivity.GetStatic<AndroidJavaObject>("currentActivity");
 					var contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
-					var up = new AndroidJavaClass("android.provider.Settings$Secure");
+					var settingsSecure = new AndroidJavaClass("android.provider.Settings$Secure");
 					//ANDROID_ID
-					gpsAdId = up.CallStatic<string>("getString", contentResolver, "android_id");
+					gpsAdId = settingsSecure.CallStatic<string>("getString", contentResolver, "android_id");
 				}
 				catch (Exception)
 				{

@@ -63,11 +63,11 @@ public class NorvitiaAdBanner : MonoBehaviour
 
                 if (!string.IsNullOrEmpty(imageUrl)) 
                 {
-                    string cachedPostFix = GetCachedPath(imageUrl);
+                    string cachedPath = GetCachedPath(imageUrl);
 
-                    if (File.Exists(cachedPostFix)) 
+                    if (File.Exists(cachedPath)) 
                     {
-                        byte[] bytes = File.ReadAllBytes(cachedPostFix);
+                        byte[] bytes = File.ReadAllBytes(cachedPath);
                         Texture2D texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
                         texture.LoadImage(bytes);
 
@@ -122,13 +122,13 @@ public class NorvitiaAdBanner : MonoBehaviour
 
                     if (theError == null && theTexture != null) 
                     {
-                        string cachedPostFix = GetCachedPath(imageUrl);
+                        string cachedPath = GetCachedPath(imageUrl);
 
-                        Directory.CreateDirectory(Path.GetDirectoryName(cachedPostFix));
+                        Directory.CreateDirectory(Path.GetDirectoryName(cachedPath));
 
                         try 
                         {
-                            File.WriteAllBytes(cachedPostFix, theBytes);
+                            File.WriteAllBytes(cachedPath, theBytes);
                         }
                         catch (System.Exception) { }
 

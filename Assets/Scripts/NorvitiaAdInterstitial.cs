@@ -154,11 +154,11 @@ public class NorvitiaAdInterstitial : MonoBehaviour
                 {
                     timeStarted = Time.time;
 
-                    string cachedPostFix = GetCachedPath(imageUrl);
+                    string cachedPath = GetCachedPath(imageUrl);
 
-                    if (File.Exists(cachedPostFix)) 
+                    if (File.Exists(cachedPath)) 
                     {
-                        byte[] bytes = File.ReadAllBytes(cachedPostFix);
+                        byte[] bytes = File.ReadAllBytes(cachedPath);
                         Texture2D texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
                         texture.LoadImage(bytes);
 
@@ -215,13 +215,13 @@ public class NorvitiaAdInterstitial : MonoBehaviour
 
                     if (theError == null && theTexture != null) 
                     {
-                        string cachedPostFix = GetCachedPath(imageUrl);
+                        string cachedPath = GetCachedPath(imageUrl);
 
-                        Directory.CreateDirectory(Path.GetDirectoryName(cachedPostFix));
+                        Directory.CreateDirectory(Path.GetDirectoryName(cachedPath));
 
                         try 
                         {
-                            File.WriteAllBytes(cachedPostFix, theBytes);
+                            File.WriteAllBytes(cachedPath, theBytes);
                         }
                         catch (System.Exception) { }
 

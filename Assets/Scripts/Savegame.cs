@@ -62,9 +62,9 @@ public class Savegame
         List<object> listObjects = Json.decode(theString) as List<object>;
         if (listObjects != null)
         {
-            foreach (object stuff2 in listObjects)
+            foreach (object entry in listObjects)
             {
-                Dictionary<string, object> dictSaveItem = stuff2 as Dictionary<string, object>;
+                Dictionary<string, object> dictSaveItem = entry as Dictionary<string, object>;
                 string theID = string.Empty;
                 object newValue = null;
                 foreach (KeyValuePair<string, object> kvp in dictSaveItem)

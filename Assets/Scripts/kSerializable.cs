@@ -10,8 +10,8 @@ namespace Norvitia
     {
         private const string FieldSeparator = ";";
         private const string LineSeparator = ";;";
-        private static string endLineComma = string.Empty;
-        private static string endLineSemiColon = string.Empty;
+        private static string nextFieldSeparator = string.Empty;
+        private static string nextLineSeparator = string.Empty;
         private static string tempOutput = string.Empty;
         private static Container container;
         private static string[] lines;
@@ -80,17 +80,17 @@ namespace Norvitia
             if (objects == null || (objects != null && objects.Length == 0))
                 return string.Empty;
             string output = string.Empty;
-            endLineComma = string.Empty;
-            endLineSemiColon = string.Empty;
+            nextFieldSeparator = string.Empty;
+            nextLineSeparator = string.Empty;
             for (int j = 0; j < objects.Length; j++)
             {
                 if (objects[j] == null)
                     continue;
                 objects[j].SetFields();
-                output += endLineSemiColon + tempOutput;
-                endLineSemiColon = LineSeparator + " ";
+                output += nextLineSeparator + tempOutput;
+                nextLineSeparator = LineSeparator + " ";
                 tempOutput = string.Empty;
-                endLineComma = string.Empty;
+                nextFieldSeparator = string.Empty;
             }
             return output;
         }
@@ -100,20 +100,20 @@ namespace Norvitia
             if (string.IsNullOrEmpty(strValue))
                 strValue = string.Empty;
 
-            tempOutput += endLineComma + name + "::" + " " + strValue;
-            endLineComma = FieldSeparator + " ";
+            tempOutput += nextFieldSeparator + name + "::" + " " + strValue;
+            nextFieldSeparator = FieldSeparator + " ";
         }
 
         protected void SetInt(string name, int intValue)
         {
-            tempOutput += endLineComma + name + "::" + " " + intValue.ToString();
-            endLineComma = FieldSeparator + " ";
+            tempOutput += nextFieldSeparator + name + "::" + " " + intValue.ToString();
+            nextFieldSeparator = FieldSeparator + " ";
         }
 
         protected void SetFloat(string name, float floatValue)
         {
-            tempOutput += endLineComma + name + "::" + " " + floatValue.ToString("0.0#####");
-            endLineComma = FieldSeparator + " ";
+            tempOutput += nextFieldSeparator + name + "::" + " " + floatValue.ToString("0.0#####");
+            nextFieldSeparator = FieldSeparator + " ";
         }
 
         protected string GetString(string name)

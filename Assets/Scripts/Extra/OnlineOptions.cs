@@ -34,8 +34,8 @@ public class OnlineOptions
 		if (string.IsNullOrEmpty (text)) {
 			return;
 		}
-		string[] theString = text.Replace("\n", string.Empty).Replace("\r", string.Empty).Split(';');
-		foreach (string item in theString) {
+		string[] entries = text.Replace("\n", string.Empty).Replace("\r", string.Empty).Split(';');
+		foreach (string item in entries) {
 			string[] splitted = item.Split(new char[] { '=' }, 2);
 			if (splitted.GetUpperBound(0) >= 1) {
 				RetrieveValue(splitted[0].Trim(), splitted[1].Trim());

@@ -12,7 +12,7 @@ public class SoundCore : MonoBehaviour {
 	public AudioClip SoundStar;
 	public AudioSource[] AudioSources;
 
-	int PreviousAudioSource = -1;
+	int PreviousAudioSourceIndex = -1;
 
 	void Awake()
 	{
@@ -25,12 +25,12 @@ public class SoundCore : MonoBehaviour {
 
 		for ( int index = 0; index <= AudioSources.GetUpperBound(0); index++ )
 		{
-			PreviousAudioSource++;
-			if ( PreviousAudioSource > AudioSources.GetUpperBound(0) )
+			PreviousAudioSourceIndex++;
+			if ( PreviousAudioSourceIndex > AudioSources.GetUpperBound(0) )
 			{
-				PreviousAudioSource = 0;
+				PreviousAudioSourceIndex = 0;
 			}
-			theSource = AudioSources[PreviousAudioSource];
+			theSource = AudioSources[PreviousAudioSourceIndex];
 			if ( theSource != null && theSource.loop && theSource.isPlaying == true )
 			{
 				theSource = null;
@@ -43,7 +43,7 @@ public class SoundCore : MonoBehaviour {
 
 		if ( theSource == null )
 		{
-			theSource = AudioSources[PreviousAudioSource];
+			theSource = AudioSources[PreviousAudioSourceIndex];
 		}
 
 		return theSource;

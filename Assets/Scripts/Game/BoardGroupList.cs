@@ -425,9 +425,9 @@ public class BoardGroupList : NorvitiaPanel
 		if (isDaily)
 		{
 			int dailyBoard = GetTodaysDailyBoard(0);
-			string temp = DailyBoardData.BoardFile;
+			string previousBoardFile = DailyBoardData.BoardFile;
 			DailyBoardData.BoardFile = PATH_DAILY + (dailyBoard + 1).ToString().PadLeft(3, '0');
-			if (string.IsNullOrEmpty(temp) == false && DailyBoardData.BoardFile != temp)
+			if (string.IsNullOrEmpty(previousBoardFile) == false && DailyBoardData.BoardFile != previousBoardFile)
 			{
 				DailyBoardData.ClearBoard();
 			}
@@ -463,20 +463,20 @@ public class BoardGroupList : NorvitiaPanel
 		item.LabelDescription.Commit();
 
         int per = GetGroupPercentage(fromBoard, toBoard);
-		string per2 = string.Empty;
+		string progressText = string.Empty;
 		if (per == 0)
 		{
-			per2 = string.Empty;
+			progressText = string.Empty;
 		}
 		else if (per == BoardGroupList.NUM_GROUP_ITEMS)
 		{
-			per2 = "^cFF0F" + per.ToString() + "%";
+			progressText = "^cFF0F" + per.ToString() + "%";
 		}
 		else
 		{
-			per2 = per.ToString() + "%";
+			progressText = per.ToString() + "%";
 		}
-		item.LabelProgress.text = per2;
+		item.LabelProgress.text = progressText;
 		item.LabelProgress.maxChars = item.LabelProgress.text.Length;
 		item.LabelProgress.Commit();
 

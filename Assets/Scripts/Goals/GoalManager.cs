@@ -224,10 +224,10 @@ public class GoalManager
                 }
                 else if (PreviousCompletedDailyExclusive != theBoard.BoardFile)
                 {
-                    int curIndex = SceneMain.Instance.TheBoardGroupList.GetTodaysDailyBoard(-1);
-                    string curBoardFile = "daily/daily-" + (curIndex + 1).ToString().PadLeft(3, '0');
+                    int yesterdayIndex = SceneMain.Instance.TheBoardGroupList.GetTodaysDailyBoard(-1);
+                    string yesterdaysBoardFile = "daily/daily-" + (yesterdayIndex + 1).ToString().PadLeft(3, '0');
 
-                    if (PreviousCompletedDailyExclusive == curBoardFile)
+                    if (PreviousCompletedDailyExclusive == yesterdaysBoardFile)
                     {
                         PreviousCompletedDailyExclusive = theBoard.BoardFile;
                         NumCompletedDailyExclusivesInRow++;

@@ -44,13 +44,13 @@ public class SceneLoad : MonoBehaviour
 
         Screen.fullScreen = false;
 
-        string right = Globals.TK2DSYSTEM_2X;
+        string tk2dPlatform = Globals.TK2DSYSTEM_2X;
 
         try
         {
             if (CameraGame.pixelHeight >= 1080 && SystemInfo.maxTextureSize >= 4096)
             {
-                right = Globals.TK2DSYSTEM_4X;
+                tk2dPlatform = Globals.TK2DSYSTEM_4X;
                 Globals.Is4x = true;
             }
         }
@@ -59,7 +59,7 @@ public class SceneLoad : MonoBehaviour
 
         }
 
-        tk2dSystem.CurrentPlatform = right;
+        tk2dSystem.CurrentPlatform = tk2dPlatform;
 
         Globals.SetGameResolutionScale(CameraGame, tk2dCameraGame);
 

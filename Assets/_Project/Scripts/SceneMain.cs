@@ -215,13 +215,13 @@ public class SceneMain : MonoBehaviour
 
 	private void ProcessNotifications() {
 		try {
-			DateTime sunday = DateTime.Now;
-			if(sunday.Hour < 10 || sunday.Hour > 22) {
-				sunday = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 11, 0, 0, DateTime.Now.Kind);
+			DateTime notificationStart = DateTime.Now;
+			if(notificationStart.Hour < 10 || notificationStart.Hour > 22) {
+				notificationStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 11, 0, 0, DateTime.Now.Kind);
 			}
-			TimeSpan diff7 = sunday.AddDays(7.0f).Subtract(DateTime.Now);
-			TimeSpan diff10 = sunday.AddDays(10.0f).Subtract(DateTime.Now);
-			TimeSpan diff14 = sunday.AddDays(14.0f).Subtract(DateTime.Now);
+			TimeSpan diff7 = notificationStart.AddDays(7.0f).Subtract(DateTime.Now);
+			TimeSpan diff10 = notificationStart.AddDays(10.0f).Subtract(DateTime.Now);
+			TimeSpan diff14 = notificationStart.AddDays(14.0f).Subtract(DateTime.Now);
 
 			if(Globals.options.AndroidWeeklyNotificationId != -1) {
 				EtceteraAndroid.cancelNotification(Globals.options.AndroidWeeklyNotificationId);
