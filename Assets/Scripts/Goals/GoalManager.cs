@@ -225,7 +225,7 @@ public class GoalManager
                 else if (PreviousCompletedDailyExclusive != theBoard.BoardFile)
                 {
                     int yesterdayIndex = SceneMain.Instance.TheBoardGroupList.GetTodaysDailyBoard(-1);
-                    string yesterdaysBoardFile = "daily/daily-" + (yesterdayIndex + 1).ToString().PadLeft(3, '0');
+                    string yesterdaysBoardFile = BoardGroupList.PATH_DAILY + (yesterdayIndex + 1).ToString().PadLeft(3, '0');
 
                     if (PreviousCompletedDailyExclusive == yesterdaysBoardFile)
                     {

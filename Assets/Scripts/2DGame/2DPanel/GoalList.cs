@@ -91,10 +91,10 @@ public class GoalList : NorvitiaPanel
         if (SceneMain.Instance.TheBoardGroupList != null)
         {
             int curIndex = SceneMain.Instance.TheBoardGroupList.GetTodaysDailyBoard(-1);
-            string yesterdaysBoardFile = "daily/daily-" + (curIndex + 1).ToString().PadLeft(3, '0');
+            string yesterdaysBoardFile = BoardGroupList.PATH_DAILY + (curIndex + 1).ToString().PadLeft(3, '0');
 
             curIndex = SceneMain.Instance.TheBoardGroupList.GetTodaysDailyBoard(0);
-            string curBoardFile = "daily/daily-" + (curIndex + 1).ToString().PadLeft(3, '0');
+            string curBoardFile = BoardGroupList.PATH_DAILY + (curIndex + 1).ToString().PadLeft(3, '0');
 
             if (Globals.goalManager != null &&
                 Globals.goalManager.PreviousCompletedDailyExclusive != yesterdaysBoardFile &&
